@@ -110,7 +110,7 @@ public class HeartHudLogic : MonoBehaviour
 			LeanTween.cancel(_heart_outline_graphic.gameObject);
 			LeanTween.value(_heart_outline_graphic.gameObject, _HeartSoundTween, 0f, 1f, 1.25f);
 			_heart_sound_counter = 5;
-			PT2.sound_g.PlayGlobalCommonSfx(SFX.LOW_HEALTH_WARNING);
+			PT2.sound_g.PlayGlobalCommonSfx(0);
 		}
 
 		if (shake)
@@ -122,7 +122,7 @@ public class HeartHudLogic : MonoBehaviour
 
 	public void J_UpgradeFX()
 	{
-		PT2.sound_g.PlayGlobalCommonSfx(SFX.UPGRADE);
+		PT2.sound_g.PlayGlobalCommonSfx(185);
 		PT2.juicer.J_ScaleShift(this._transform, 2f*Vector3.one, 1f, 0f, LeanTweenType.linear);
 		PT2.juicer.J_RotateTween(this._transform, 1080f, Vector3.zero, 1f, LeanTweenType.easeOutQuad, null);
 		PT2.screen_covers.HazeScreen("ffb2b2", 1f, 0.75f, 1f);
@@ -176,7 +176,7 @@ public class HeartHudLogic : MonoBehaviour
 				return;
 
 			float shift = 1f - (6-this._heart_sound_counter)*0.15f;
-			PT2.sound_g.PlayGlobalCommonSfx(SFX.LOW_HEALTH_WARNING, shift);
+			PT2.sound_g.PlayGlobalCommonSfx(0, shift);
 
 			this._heart_sound_counter -=1;
 

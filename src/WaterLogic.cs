@@ -100,7 +100,7 @@ public class WaterLogic : MonoBehaviour
             {
                 PT2.director.name_transform_map[fill_name] = fill_tile._transform;
             }
-            fill_tile.Set(0, anim_spd_delay: -1, anim_spd_duration: -1.0f, sorting_layer_name: _fg_sort_layer_name, sorting_order_num: _fg_sort_number - 1, color: GL.C_HexToColor(fill_color_string), opacity: fill_alpha, rot: 0f, scale_x: width, scale_y: height, animation_disabled: false, speed: 1f);
+            fill_tile.Set(0, graphic_sprite_id: -1, graphic_loot_id: -1, sort_layer: _fg_sort_layer_name, order: _fg_sort_number - 1, new_sprite_color: GL.C_HexToColor(fill_color_string), sprite_alpha: fill_alpha, angle: 0f, scale_x: width, scale_y: height, use_all_bright: false, anim_speed: 1f);
             fill_tile._transform.parent = _transform;
             fill_tile._transform.localPosition = new Vector3(0f, -0.01f, 0f);
         }
@@ -125,30 +125,30 @@ public class WaterLogic : MonoBehaviour
         for (int i = 0; i < tile_per_width; i++)
         {
             AnimatedTileLogic bg_tile = PT2.level_builder.GetAnimatedTile(new Vector3(starting_x_pos + i * tile_size, _surface_y_pos, 0f));
-            bg_tile.Set(main_sprite_id_bg, anim_spd_delay: -1, anim_spd_duration: -1.0f, sorting_layer_name: anim_tiles_sorting_layer_bg, sorting_order_num: anim_tiles_sorting_num_bg, color: water_color, opacity: 1f, rot: 0f, scale_x: scale_x, scale_y: 1f, animation_disabled: true, speed: water_anim_spd);
+            bg_tile.Set(main_sprite_id_bg, graphic_sprite_id: -1, graphic_loot_id: -1, sort_layer: anim_tiles_sorting_layer_bg, order: anim_tiles_sorting_num_bg, new_sprite_color: water_color, sprite_alpha: 1f, angle: 0f, scale_x: scale_x, scale_y: 1f, use_all_bright: true, anim_speed: water_anim_spd);
             bg_tile._transform.parent = _transform;
 
             AnimatedTileLogic fg_tile = PT2.level_builder.GetAnimatedTile(new Vector3(starting_x_pos + i * tile_size, _surface_y_pos, 0f));
-            fg_tile.Set(main_sprite_id_fg, anim_spd_delay: -1, anim_spd_duration: -1.0f, sorting_layer_name: _fg_sort_layer_name, sorting_order_num: _fg_sort_number, color: water_color, opacity: 1f, rot: 0f, scale_x: scale_x, scale_y: 1f, animation_disabled: true, speed: water_anim_spd);
+            fg_tile.Set(main_sprite_id_fg, graphic_sprite_id: -1, graphic_loot_id: -1, sort_layer: _fg_sort_layer_name, order: _fg_sort_number, new_sprite_color: water_color, sprite_alpha: 1f, angle: 0f, scale_x: scale_x, scale_y: 1f, use_all_bright: true, anim_speed: water_anim_spd);
             fg_tile._transform.parent = _transform;
         }
 
         if (use_rounded_corners)
         {
             AnimatedTileLogic corner_left_bg = PT2.level_builder.GetAnimatedTile(new Vector3(starting_x_pos - 0.5f - 0.5f * tile_size, _surface_y_pos, 0f));
-            corner_left_bg.Set(corner_sprite_left_bg, anim_spd_delay: -1, anim_spd_duration: -1.0f, sorting_layer_name: anim_tiles_sorting_layer_bg, sorting_order_num: anim_tiles_sorting_num_bg, color: water_color, opacity: 1f, rot: 0f, scale_x: -1f, scale_y: 1f, animation_disabled: true, speed: water_anim_spd);
+            corner_left_bg.Set(corner_sprite_left_bg, graphic_sprite_id: -1, graphic_loot_id: -1, sort_layer: anim_tiles_sorting_layer_bg, order: anim_tiles_sorting_num_bg, new_sprite_color: water_color, sprite_alpha: 1f, angle: 0f, scale_x: -1f, scale_y: 1f, use_all_bright: true, anim_speed: water_anim_spd);
             corner_left_bg._transform.parent = _transform;
 
             corner_left_bg = PT2.level_builder.GetAnimatedTile(new Vector3(0.5f + starting_x_pos + (tile_per_width - 0.5f) * tile_size, _surface_y_pos, 0f));
-            corner_left_bg.Set(corner_sprite_right_bg, anim_spd_delay: -1, anim_spd_duration: -1.0f, sorting_layer_name: anim_tiles_sorting_layer_bg, sorting_order_num: anim_tiles_sorting_num_bg, color: water_color, opacity: 1f, rot: 0f, scale_x: 1f, scale_y: 1f, animation_disabled: true, speed: water_anim_spd);
+            corner_left_bg.Set(corner_sprite_right_bg, graphic_sprite_id: -1, graphic_loot_id: -1, sort_layer: anim_tiles_sorting_layer_bg, order: anim_tiles_sorting_num_bg, new_sprite_color: water_color, sprite_alpha: 1f, angle: 0f, scale_x: 1f, scale_y: 1f, use_all_bright: true, anim_speed: water_anim_spd);
             corner_left_bg._transform.parent = _transform;
 
             AnimatedTileLogic corner_left_fg = PT2.level_builder.GetAnimatedTile(new Vector3(starting_x_pos - 0.5f - 0.5f * tile_size, _surface_y_pos, 0f));
-            corner_left_fg.Set(corner_sprite_left_fg, anim_spd_delay: -1, anim_spd_duration: -1.0f, sorting_layer_name: _fg_sort_layer_name, sorting_order_num: _fg_sort_number, color: water_color, opacity: 1f, rot: 0f, scale_x: -1f, scale_y: 1f, animation_disabled: true, speed: water_anim_spd);
+            corner_left_fg.Set(corner_sprite_left_fg, graphic_sprite_id: -1, graphic_loot_id: -1, sort_layer: _fg_sort_layer_name, order: _fg_sort_number, new_sprite_color: water_color, sprite_alpha: 1f, angle: 0f, scale_x: -1f, scale_y: 1f, use_all_bright: true, anim_speed: water_anim_spd);
             corner_left_fg._transform.parent = _transform;
 
             corner_left_fg = PT2.level_builder.GetAnimatedTile(new Vector3(0.5f + starting_x_pos + (tile_per_width - 0.5f) * tile_size, _surface_y_pos, 0f));
-            corner_left_fg.Set(corner_sprite_right_fg, anim_spd_delay: -1, anim_spd_duration: -1.0f, sorting_layer_name: _fg_sort_layer_name, sorting_order_num: _fg_sort_number, color: water_color, opacity: 1f, rot: 0f, scale_x: 1f, scale_y: 1f, animation_disabled: true, speed: water_anim_spd);
+            corner_left_fg.Set(corner_sprite_right_fg, graphic_sprite_id: -1, graphic_loot_id: -1, sort_layer: _fg_sort_layer_name, order: _fg_sort_number, new_sprite_color: water_color, sprite_alpha: 1f, angle: 0f, scale_x: 1f, scale_y: 1f, use_all_bright: true, anim_speed: water_anim_spd);
             corner_left_fg._transform.parent = _transform;
         }
     }

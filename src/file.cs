@@ -1769,7 +1769,7 @@ public class GaleLogic : MonoBehaviour, IOwnHurtbox, IOwnHitbox, IScriptActionMo
             else
             {
                 PT2.thing_wheel.TIDAL_ParseAndPerformCommand(
-                    mark_as_recently_consumed: true,
+                    is_y_button: true,
                     item_sprite: this._item_sprite
                 );
             }
@@ -1789,7 +1789,7 @@ public class GaleLogic : MonoBehaviour, IOwnHurtbox, IOwnHitbox, IScriptActionMo
             else
             {
                 PT2.thing_wheel.TIDAL_ParseAndPerformCommand(
-                    mark_as_recently_consumed: false,
+                    is_y_button: false,
                     item_sprite: this._item_sprite
                 );
             }
@@ -2296,8 +2296,8 @@ public class GaleLogic : MonoBehaviour, IOwnHurtbox, IOwnHitbox, IScriptActionMo
                     GL.E_PlayFootstepSfx(
                         GL.M_FootstepFinder(this._platbox.bounds, 3, 2F, 0.015f),
                         volume, pitch,
-                        easingType: 1,
-                        override_volume: true
+                        global_audio_index: 1,
+                        mute_if_enemy_present: true
                     );
 
                     PT2.camera_control.ActionShake(
@@ -2316,8 +2316,8 @@ public class GaleLogic : MonoBehaviour, IOwnHurtbox, IOwnHitbox, IScriptActionMo
                     GL.E_PlayFootstepSfx(
                         GL.M_FootstepFinder(this._platbox.bounds, 3, 2F, 0.015F),
                         0.45F, 1.1F,
-                        easingType: 1,
-                        override_volume: true
+                        global_audio_index: 1,
+                        mute_if_enemy_present: true
                     );
                 }
             }
@@ -4946,7 +4946,7 @@ public class GaleLogic : MonoBehaviour, IOwnHurtbox, IOwnHitbox, IScriptActionMo
             PT2.sound_g.PlayGlobalCommonSfx(
                 (int)COMMON_SFX.OUT_OF_BATTERY_SFX,
                 pitch: GL.M_RandomPitch(1f, 0.05f),
-                easingType: 0
+                src_index: 0
             );
 
             PT2.p_g.GenerateCustomParticles(
@@ -4999,7 +4999,7 @@ public class GaleLogic : MonoBehaviour, IOwnHurtbox, IOwnHitbox, IScriptActionMo
 
         );
 
-        bullet_clone.SimulateForward(in_delay: 2F);
+        bullet_clone.SimulateForward(0, true, 2F);
 
         PT2.p_g.GenerateCustomParticles(
             ParticleGenerator.C_PART.SPARK_RAYS,
@@ -5363,7 +5363,7 @@ public class GaleLogic : MonoBehaviour, IOwnHurtbox, IOwnHitbox, IScriptActionMo
                     this._item_sprite.transform,
                     Vector3.one,
                     0.1F,
-                    easingType: LeanTweenType.linear
+                    tween_type: LeanTweenType.linear
                 );
 
                 break;
@@ -5374,7 +5374,7 @@ public class GaleLogic : MonoBehaviour, IOwnHurtbox, IOwnHitbox, IScriptActionMo
                     this._item_sprite.transform,
                     Vector3.zero,
                     0.1F,
-                    easingType: LeanTweenType.linear
+                    tween_type: LeanTweenType.linear
                 );
 
                 break;
@@ -5384,7 +5384,7 @@ public class GaleLogic : MonoBehaviour, IOwnHurtbox, IOwnHitbox, IScriptActionMo
                     this._item_sprite,
                     false,
                     0F, 1F, 0.1F,
-                    easingType: LeanTweenType.linear
+                    tween_type: LeanTweenType.linear
                 );
 
                 break;
@@ -6063,9 +6063,9 @@ public class GaleLogic : MonoBehaviour, IOwnHurtbox, IOwnHitbox, IScriptActionMo
             volume,
             GL.M_RandomPitch(1F, 0.15F),
 
-            easingType: 0,
-            override_volume: false,
-            max_tries: 2
+            global_audio_index: 0,
+            mute_if_enemy_present: false,
+            scan_distance: 2
         );
     }
 
@@ -6074,7 +6074,7 @@ public class GaleLogic : MonoBehaviour, IOwnHurtbox, IOwnHitbox, IScriptActionMo
         PT2.sound_g.PlayCommonSfx(
             (int)COMMON_SFX.GALE_ENTER_WATER,
             this._transform.position,
-            volume: 0.7F
+            max_vol: 0.7F
         );
     }
 
@@ -6417,7 +6417,7 @@ public class GaleLogic : MonoBehaviour, IOwnHurtbox, IOwnHitbox, IScriptActionMo
                     PT2.sound_g.PlayGlobalCommonSfx(
                         (int)COMMON_SFX.OUT_OF_BATTERY_SFX,
                         pitch: GL.M_RandomPitch(1f, 0.05f),
-                        easingType: 0
+                        src_index: 0
                     );
 
                     PT2.p_g.GenerateCustomParticles(

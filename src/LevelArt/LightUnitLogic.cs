@@ -340,7 +340,7 @@ public class LightUnitLogic : MonoBehaviour {
 	public void RealTime_ChangeColor( string new_color, float duration=0f, LeanTweenType lean_tween_type = LeanTweenType.easeInQuad ) {
     ColorFn = null;
     _from_color = _light.color;
-    _to_color = new_color.C_HexToColor( 255 );
+    _to_color = GL.C_HexToColor( new_color, 255 );
 
     LeanTween.value(PT2.level_builder.gameObject, _LeanTween_ChangeColor, 0f, 1f, duration).setEase( lean_tween_type );
   }

@@ -278,7 +278,7 @@ public class SlimeBossLogic : MonoBehaviour, IOwnHurtbox, IOwnHitbox, IMessageIn
         _misc_counter++;
         if (_misc_counter % 10 == 0)
         {
-            GameObject player_obj = GL.E_SightBox(_transform.position, new Vector2(14.0f, 2.0f), DIRECTION.LEFT_N_RIGHT, GL.mask_PLAYER);
+            Collider2D player_obj = GL.E_SightBox(_transform.position, new Vector2(14.0f, 2.0f), DIRECTION.LEFT_N_RIGHT, GL.mask_PLAYER);
             if (player_obj != null)
             {
                 _GoToState(SLIME_STATE.RISING_1);
@@ -608,7 +608,7 @@ public class SlimeBossLogic : MonoBehaviour, IOwnHurtbox, IOwnHitbox, IMessageIn
                 {
                     ProjectileLogic new_projectile = PT2.item_gen.SummonProjectile(send_pos);
                     new_projectile.SetProjectileType((_is_poison_type) ?
-                        ProjectileLogic.PROJECTILE_TYPE.P1_CAUSTIC_SPIT : ProjectileLogic.PROJECTILE_TYPE.P1_WATER_SPIT);
+                        ProjectileLogic.PROJECTILE_TYPE.P1_SLIME_BOSS_SPIT_2 : ProjectileLogic.PROJECTILE_TYPE.P1_SLIME_BOSS_SPIT_1);
 
                     Vector2 vel = new Vector2(firing_left ? 6.0f * (i + 1) : (-6.0f) * (i + 1), 5.0f + i);
 

@@ -32,6 +32,7 @@ public static class PT2
     public static GameBoardLogic game_board;
     public static ScreenCoversLogic screen_covers;
     public static bool game_paused;
+    public static class SOUND_SYNTH { public const int SAME_SFX_NO_OVERLAP = 2; }
 
 
     public static void Initialize()
@@ -91,7 +92,7 @@ public static class PT2
     static Vector3 _pan_camera_amount;
     static bool _half_pan_only;
 
-    public static void LoadLevel(string room_name, int end_door_id, Vector3 pan_camera_amount, bool zoom_in = false, float transition_time = 1f, bool half_pan_only = false)
+    public static void LoadLevel(string room_name, int end_door_id, Vector3 pan_camera_amount = default(Vector3), bool zoom_in = false, float transition_time = 1f, bool half_pan_only = false)
     {
         _room_to_load = room_name;
         LevelBuildLogic.door_end_id = end_door_id;
@@ -1350,7 +1351,7 @@ public static class PT2
 
         display_messages.DisplayMessage(msg, DisplayMessagesLogic.MSG_TYPE.SMALL_ITEM_GET);
 
-        if (DB.ITEM_DEFS[it_id].classification == ITEM_DEF.ITEM_CLASSIFICATION.TOOL)
+        if (DB.ITEM_DEFS[it_id].classification == ItemGridLogic.ITEM_CLASS.TOOL)
         {
             thing_wheel.UpdateToolHudGraphics(false);
             thing_wheel.UpdateWheelGraphics();
@@ -1366,7 +1367,7 @@ public static class PT2
     
     #endregion
 
-    public static void GIS_ProcessInstructions(string instructions, Vector3 spawn_position)
+    public static void GIS_ProcessInstructions(string instructions, Vector3 spawn_position = default(Vector3))
      {
         instructions = instructions.Replace(" ", string.Empty);
         string[] cmds = instructions.Split('|');

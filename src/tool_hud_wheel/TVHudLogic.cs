@@ -44,7 +44,7 @@ public class TVHudLogic : MonoBehaviour {
         _pause_screen.SetActive(make_visible);
     }
 
-    public void FadeToBlack(System.Action complete_callback, float transition_time, bool zoom_in)  {
+    public void FadeToBlack(System.Action complete_callback, float transition_time, bool zoom_in = false)  {
 
         LeanTween.value(this.gameObject, __ScreenFadeTween, 0f, 1f, transition_time).setOnComplete(complete_callback);
 

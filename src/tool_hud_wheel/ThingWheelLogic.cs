@@ -139,7 +139,7 @@ public class ThingWheelLogic : MonoBehaviour {
         UpdateToolHudGraphics(true, false);
     }
 
-    public void UpdateToolHudGraphics(bool swapping_equip, bool item_depleted) {
+    public void UpdateToolHudGraphics(bool swapping_equip = false, bool item_depleted = false) {
 
         ItemGridLogic.ItemOrToolDef new_def = DB.ITEM_DEFS[PT2.save_file.tool_hud_ID];
 
@@ -202,7 +202,7 @@ public class ThingWheelLogic : MonoBehaviour {
             tool_hud_graphic.transform.localScale = Vector3.zero;
             float local_demo_percent = 0.9f;
             PT2.juicer.J_TimeFree_ScaleShift(tool_hud_graphic.transform, local_demo_percent * Vector3.one, 0.125f);
-            PT2.juicer.J_TimeFree_ScaleSineWobble(tool_hud_graphic.transform, local_demo_percent * Vector3.one, 0.125f, 0.15f, delay:0.125f);
+            PT2.juicer.J_TimeFree_ScaleSineWobble(tool_hud_graphic.transform, local_demo_percent * Vector3.one, 0.125f, 0.15f, add_initial_delay:0.125f);
         }
 
         if (make_invisible) {

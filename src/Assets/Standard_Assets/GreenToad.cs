@@ -773,7 +773,7 @@ public class GreenToadLogic : MonoBehaviour, IOwnHurtbox, IOwnHitbox, IGaleJumpa
 		if (this.hp <= 0)
 		{
 			PT2.save_file.OC_WriteAndDoGisCmd(this._object_code, this._defeated_GIS, this._transform.position);
-			PT2.camera_control.ActionShake(0.1f, 0.0625f, CameraControl.ShakeStrength.REG_ENEMY_DEATH, CameraControl.ShakeDuration.DEFAULT);
+			PT2.camera_control.ActionShake(0.1f, 0.0625f, 2, 0);
 			GL.C_DisownStickies(this._transform, 3, attack_result.knock_back);
 			PT2.sound_g.PlayUncommonSfx("frog_die", this._transform.position, 1f, 0.7f, GL.M_RandomPitch(1f, 0.01f), 0f);
 			PT2.item_gen.CreateCarcass(-4, this._transform.position, 1.4f * attack_result.knock_back, false, false, null, null);
@@ -804,7 +804,7 @@ public class GreenToadLogic : MonoBehaviour, IOwnHurtbox, IOwnHitbox, IGaleJumpa
 		if (this.hp <= 0)
 		{
 			PT2.save_file.OC_WriteAndDoGisCmd(this._object_code, this._defeated_GIS, this._transform.position);
-			PT2.camera_control.ActionShake(0.1f, 0.0625f, CameraControl.ShakeStrength.REG_ENEMY_DEATH, CameraControl.ShakeDuration.DEFAULT);
+			PT2.camera_control.ActionShake(0.1f, 0.0625f, 2, 0);
 			GL.C_DisownStickies(this._transform, 3, attack_result.knock_back);
 			PT2.sound_g.PlayUncommonSfx("frog_die", this._transform.position, 1f, 0.7f, GL.M_RandomPitch(1f, 0.01f), 0f);
 			PT2.item_gen.CreateCarcass(0, this._transform.position, 1.2f * attack_result.knock_back, false, false, null, null);

@@ -156,10 +156,10 @@ public class P1BossToadLogic : MonoBehaviour, IOwnHurtbox, IGaleJumpable, IMessa
         _my_looping_audio = PT2.sound_g.RequestLoopingAudioObj();
         _my_looping_audio.Follow(_transform);
         _my_looping_audio.SetUp(
-            muffle: false, channel: 0,
-            sfx_key: "p1_boss_inhale",
-            start_at_random_index: false,
-            vol: 1f, pitch: 0.3f, priority: 1f, max_distance: 50f);
+            use_common_sfx: false, common_sfx_id: 0,
+            uncommon_sfx_name: "p1_boss_inhale",
+            loop_audio: false,
+            max_vol: 1f, pitch_level: 0.3f, pan_level: 1f, max_distance: 50f);
 
         _AdjustHurtboxes(false);
         _ClearSuctionedThings();
@@ -346,8 +346,8 @@ public class P1BossToadLogic : MonoBehaviour, IOwnHurtbox, IGaleJumpable, IMessa
                     _hitbox_front.attack_stats.knock_back_angle = 10;
                     _hitbox_back.attack_stats.knock_back_angle = 170;
                 }
-                _hitbox_front.Activate(box_add_size: 10);
-                _hitbox_back.Activate(box_add_size: 10);
+                _hitbox_front.Activate(time_active: 10);
+                _hitbox_back.Activate(time_active: 10);
 
                 _anim.SetInteger(GL.anim, 3);
                 StateFn = _STATE_JumpAtk3;
@@ -369,8 +369,8 @@ public class P1BossToadLogic : MonoBehaviour, IOwnHurtbox, IGaleJumpable, IMessa
 
                     PT2.p_g.GenerateCustomParticles(ParticleGenerator.C_PART.POW_BURST,
                         position: _transform.position,
-                        amount: 4,
-                        velo: Vector2.zero,
+                        intensity: 4,
+                        deviation: Vector2.zero,
                         dir: DIRECTION.RIGHT);
                     _PuffSmoke(0);
                     PT2.juicer.J_ScaleSineWobble(_sprite.transform, 0.5f, 0.075f, 2);
@@ -556,7 +556,7 @@ public class P1BossToadLogic : MonoBehaviour, IOwnHurtbox, IGaleJumpable, IMessa
                 StateFn = _STATE_DefeatEscape1;
                 break;
             case BOSS_TOAD_STATE.DEFEAT_ESCAPE_2:
-                PT2.sound_g.AdjustMusicVolume("p1_boss_battle", 0f, 0.5f, mute_on_off: false, freeze_volume: false);
+                PT2.sound_g.AdjustMusicVolume("p1_boss_battle", 0f, 0.5f, restart_song: false, adjust_all_songs: false);
                 _velocity.x = 0;
                 _gravity = 0f;
                 _velocity.y = 30f;
@@ -576,34 +576,34 @@ public class P1BossToadLogic : MonoBehaviour, IOwnHurtbox, IGaleJumpable, IMessa
         if (smoke_type == 0) {
             PT2.p_g.GenerateCustomParticles(ParticleGenerator.C_PART.P1_CLOUD,
                 position: _transform.position + new Vector3(0f, -1f * _scalar, 0f),
-                amount: 1,
-                velo: Vector3.one,
+                intensity: 1,
+                deviation: Vector3.one,
                 dir: DIRECTION.UP,
-                hex: "ffffff");
+                color: "ffffff");
             PT2.p_g.GenerateCustomParticles(ParticleGenerator.C_PART.P1_CLOUD,
                 position: _transform.position + new Vector3(-1.3f * _scalar, -1f * _scalar, 0f),
-                amount: 1,
-                velo: Vector2.one,
+                intensity: 1,
+                deviation: Vector2.one,
                 dir: DIRECTION.UP,
-                hex: "ffffff");
+                color: "ffffff");
             PT2.p_g.GenerateCustomParticles(ParticleGenerator.C_PART.P1_CLOUD,
                 position: _transform.position + new Vector3(1.3f * _scalar, -1f * _scalar, 0f),
-                amount: 1,
-                velo: Vector2.one,
+                intensity: 1,
+                deviation: Vector2.one,
                 dir: DIRECTION.UP,
-                hex: "ffffff");
+                color: "ffffff");
             PT2.p_g.GenerateCustomParticles(ParticleGenerator.C_PART.P1_CLOUD,
                 position: _transform.position + new Vector3(-2.5f * _scalar, -1f * _scalar, 0f),
-                amount: 1,
-                velo: Vector2.one,
+                intensity: 1,
+                deviation: Vector2.one,
                 dir: DIRECTION.UP,
-                hex: "ffffff");
+                color: "ffffff");
             PT2.p_g.GenerateCustomParticles(ParticleGenerator.C_PART.P1_CLOUD,
                 position: _transform.position + new Vector3(2.5f * _scalar, -1f * _scalar, 0f),
-                amount: 1,
-                velo: Vector2.one,
+                intensity: 1,
+                deviation: Vector2.one,
                 dir: DIRECTION.UP,
-                hex: "ffffff");
+                color: "ffffff");
         } else if (smoke_type == 1 || smoke_type == 2) {
             var color_cloud = smoke_type == 1 ? "ffffff" : GL.red_color;
             // Blurp circle
@@ -611,9 +611,9 @@ public class P1BossToadLogic : MonoBehaviour, IOwnHurtbox, IGaleJumpable, IMessa
                 var pos = GL.M_GetPointOnCircle(_transform.position + new Vector3(0, -1f * _scalar, 0f), 2.5f * _scalar, 20f + ii * 35f);
                 PT2.p_g.GenerateCustomParticles(ParticleGenerator.C_PART.P1_CLOUD,
                     position: pos,
-                    amount: -1,
-                    velo: 0.7f * Vector2.one,
-                    dir: DIRECTION.UP, hex: color_cloud);
+                    intensity: -1,
+                    deviation: 0.7f * Vector2.one,
+                    dir: DIRECTION.UP, color: color_cloud);
             }
         }
     }
@@ -891,9 +891,9 @@ public class P1BossToadLogic : MonoBehaviour, IOwnHurtbox, IGaleJumpable, IMessa
                 0f);
             PT2.p_g.GenerateCustomParticles(ParticleGenerator.C_PART.P1_CLOUD,
                 position: pos,
-                amount: -1,
-                velo: 0.7f * Vector2.one,
-                dir: DIRECTION.UP, hex: "898989");
+                intensity: -1,
+                deviation: 0.7f * Vector2.one,
+                dir: DIRECTION.UP, color: "898989");
         }
         if (_wait_time > 6f) {
             _GoToState(BOSS_TOAD_STATE.NOTHING);
@@ -980,7 +980,7 @@ public class P1BossToadLogic : MonoBehaviour, IOwnHurtbox, IGaleJumpable, IMessa
             PT2.GIS_ProcessInstructions("light_change,light1,intensity$0,time$1|light_change,light2,intensity$0,time$1|light_change,light3,intensity$0,time$1|light_change,light4,intensity$0,time$1|light_change,light5,intensity$0,time$1", _transform.position);
         }
         if (_misc_counter == 125) {
-            PT2.sound_g.AdjustMusicVolume("p1_boss_battle", 1f, 4f, mute_on_off: true, freeze_volume: false);
+            PT2.sound_g.AdjustMusicVolume("p1_boss_battle", 1f, 4f, restart_song: true, adjust_all_songs: false);
 
             _anim.SetInteger(GL.anim, 8);
             PT2.camera_control.ActionStealFocus(_transform, 0.75f);
@@ -1277,15 +1277,15 @@ public class P1BossToadLogic : MonoBehaviour, IOwnHurtbox, IGaleJumpable, IMessa
             if (make_emoji_behind_boss.x > 0) {
                 PT2.p_g.GenerateCustomParticles(ParticleGenerator.C_PART.LINGERING_PARTICLE,
                     position: _transform.position - new Vector3(suction_width / 2f + 2f * _scalar, 0, 0),
-                    amount: 1,
-                    velo: new Vector2(suction_width / 2f, 2f),
-                    dir: DIRECTION.RIGHT, hex: "ffffff");
+                    intensity: 1,
+                    deviation: new Vector2(suction_width / 2f, 2f),
+                    dir: DIRECTION.RIGHT, color: "ffffff");
             } else {
                 PT2.p_g.GenerateCustomParticles(ParticleGenerator.C_PART.LINGERING_PARTICLE,
                     position: _transform.position + new Vector3(suction_width / 2f + 2f * _scalar, 0, 0),
-                    amount: 1,
-                    velo: new Vector2(suction_width / 2f, 2f),
-                    dir: DIRECTION.LEFT, hex: "ffffff");
+                    intensity: 1,
+                    deviation: new Vector2(suction_width / 2f, 2f),
+                    dir: DIRECTION.LEFT, color: "ffffff");
             }
         }
 
@@ -1425,8 +1425,8 @@ public class P1BossToadLogic : MonoBehaviour, IOwnHurtbox, IGaleJumpable, IMessa
             if (PT2.director.control.ATTACK_PRESSED && PT2.gale_script.QueryStatus(GALE_QUERY_STATUS.COMBO_DEVOURED)) {
                 PT2.p_g.GenerateCustomParticles(ParticleGenerator.C_PART.POW_BURST,
                     position: _transform.position + GL.M_Vec2ToVec3(GL.M_GetRandomVec2(UnityEngine.Random.value)),
-                    amount: 0,
-                    velo: Vector2.one,
+                    intensity: 0,
+                    deviation: Vector2.one,
                     dir: DIRECTION.UP);
 
                 PT2.camera_control.ActionKick(GL.M_GetRandomVec2(0.3f), 0.75f);

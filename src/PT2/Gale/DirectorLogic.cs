@@ -108,7 +108,7 @@ public class DirectorLogic : MonoBehaviour
     }
 
     // starts directing the dialogue line with the given id
-    public void StartCommand(int speech_id, Transform npc_transform, bool take_control_away = true)
+    public void StartCommand(int speech_id, Transform npc_transform = null, bool take_control_away = true)
     {
         is_directing = take_control_away;
         string dialogue_data = DB.lines[speech_id];

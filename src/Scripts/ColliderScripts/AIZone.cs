@@ -36,7 +36,7 @@ public class AIZone : MonoBehaviour
     }
 
     //External Methods ----------------------------------------------
-    public AI_COMMAND GetAIZCommand(string enemy_client_name)
+    public AI_COMMAND GetAIZCommand(string enemy_client_name = null)
     {
         if (_AIZ_client_name == null)
         {

@@ -98,7 +98,7 @@ public class BoxLogic : MonoBehaviour {
         if (pm2d_crate_regular == null) {
             pm2d_crate_regular = Resources.Load<PhysicsMaterial2D>("Materials/Liftable_CrateRegular");
             pm2d_circle_regular = Resources.Load<PhysicsMaterial2D>("Materials/Liftable_CircleRegular");
-            THROWN_BOX_MATERIAL = PT2.IS_PHO_2 ? Hitbox.HITBOX_MATERIAL.WOOD_L : Hitbox.HITBOX_MATERIAL.LIFT_WOOD_S;
+            THROWN_BOX_MATERIAL = PT2.IS_PHO_2 ? Hitbox.HITBOX_MATERIAL.THROWN_SOLID_2 : Hitbox.HITBOX_MATERIAL.THROWN_SOLID_1;
         }
     }
 

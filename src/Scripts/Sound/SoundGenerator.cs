@@ -630,13 +630,13 @@ public class SoundGenerator : MonoBehaviour
         return _common_sfx[sfx_id];
     }
 
-	public void PlayGlobalCommonSfx(int audio_clip_index, float volume, float pitch = 1, int src_index = 0)
+	public void PlayGlobalCommonSfx(int audio_clip_index, float volume = 1, float pitch = 1, int src_index = 0)
     {
         this._global_audio_sources[src_index].pitch = pitch;
         this._global_audio_sources[src_index].PlayOneShot(_common_sfx[audio_clip_index], volume);
     }
 
-    public float PlayGlobalUncommonSfx(string sfx_name, float volume, float pitch = 1, int src_index = 0)
+    public float PlayGlobalUncommonSfx(string sfx_name, float volume = 1, float pitch = 1, int src_index = 0)
     {
         if( !_uncommon_sfx_audioclip_map.ContainsKey(sfx_name) )
         {

@@ -573,7 +573,7 @@ public class DamageNumberLogic : MonoBehaviour
 	/// <summary>
 	/// To be called by the battle logic when it wants to change the size the number grows to.
 	/// </summary>
-    public DamageNumberLogic MOD_SetGoalScaleSize(float new_goal_size)
+    public DamageNumberLogic MOD_SetGoalScaleSize(float new_goal_size = 1f)
     {
         _goal_scale_size = new_goal_size;
         return this;

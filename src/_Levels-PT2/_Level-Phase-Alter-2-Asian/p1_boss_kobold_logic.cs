@@ -584,7 +584,7 @@ public class P1BossKoboldLogic : MonoBehaviour, IOwnHurtbox, IOwnHitbox, IMessag
 	// ================================= MOVES =================================
 	private void _STATE_Entrance1()
 	{
-		GameObject result = GL.E_SightBox( _transform.position, new Vector2(8f, 8f), DIRECTION.LEFT_N_RIGHT, GL.mask_PLAYER );
+		Collider2D result = GL.E_SightBox( _transform.position, new Vector2(8f, 8f), DIRECTION.LEFT_N_RIGHT, GL.mask_PLAYER );
 		if (result != null) {
 			_GoToState( STATE.ENTRANCE_2 );
 		}
@@ -724,7 +724,7 @@ public class P1BossKoboldLogic : MonoBehaviour, IOwnHurtbox, IOwnHitbox, IMessag
 		_misc_counter ++;
 		if (_misc_counter % 10 == 0)
 		{
-			GameObject result = GL.E_SightBox( _transform.position, new Vector2(4.5f, 1f), DIRECTION.LEFT_N_RIGHT, GL.mask_PLAYER );
+			Collider2D result = GL.E_SightBox( _transform.position, new Vector2(4.5f, 1f), DIRECTION.LEFT_N_RIGHT, GL.mask_PLAYER );
 			if (result != null) {
 				_GoToState( STATE.BUSY_WAIT_SWIPE );
 			}

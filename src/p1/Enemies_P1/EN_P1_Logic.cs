@@ -76,7 +76,7 @@ public class SlimeLogic : MonoBehaviour
     }
 
     //called by enemy generator
-    public void InitializeP1Slime(string object_code, string defeated_GIS, string instruction, int variant)
+    public void InitializeP1Slime(string object_code, string defeated_GIS, string instruction, int variant = 0)
     {
         _object_code = object_code;
         _defeated_GIS = defeated_GIS;
@@ -518,9 +518,9 @@ public class SlimeLogic : MonoBehaviour
             proj.SetMovement(
                 ProjectileLogic.PROJECTILE_MOVE.GRAVITY_THROWN,
                 v,
-                angle_offset: v.x > 0f ? 70f : 110f,
-                atk_knock: 0f,
-                grav: -20f
+                knock_angle: v.x > 0f ? 70f : 110f,
+                proj_euler_angle: 0f,
+                gravity: -20f
             );
         }
     }

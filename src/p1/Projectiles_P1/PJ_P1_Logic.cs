@@ -147,7 +147,7 @@ public class SmartProjectileLogic : MonoBehaviour
 
             _main_hitbox.Deactivate();
 
-            PT2.juicer.J_RotateSineWobble(_sprite.transform, 0.35f, 30f, 2, false, callback: _Callback_RoboRocket);
+            PT2.juicer.J_RotateSineWobble(_sprite.transform, 0.35f, 30f, 2, false, complete_callback: _Callback_RoboRocket);
 
             StateFn = _STATE_RoboRocket2;
         }

@@ -5,6 +5,7 @@ using UnityEngine;
 public class SpriteEventScript : MonoBehaviour
 {
     public IMessageInterface client;
+    public const int ANIM_START_ATTACK = 0, ANIM_ACTIVE_ATTACK = 1, ANIM_END_ATTACK = 2;
 
     public void SendAnimEvent(int event_id)
     {

@@ -72,7 +72,7 @@ public class Hurtbox : MonoBehaviour
         }
     }
 
-    public void Activate(bool allow_hurting, float activate_in_N_secs = 0, float deactivate_in_N_secs = 0)
+    public void Activate(bool allow_hurting = true, float activate_in_N_secs = 0, float deactivate_in_N_secs = 0)
     {
         ipeas_only = false;
 

@@ -680,7 +680,7 @@ public class ProjectileLogic : MonoBehaviour, IOwnHitbox
         // If the projectile does not react to the ground and is instead destroyed here, we still need
         // to clean it from memory so the hurtbox's attack results don't conflict with various projectiles
         // doing the exact same thing.
-        if (_hitbox.attack_stats.proj_rxn_to_ground != Hitbox.PROJ_RXN_2_GROUND.NONE)
+        if (_hitbox.attack_stats.proj_rxn_to_ground != Hitbox.PROJ_RXN_TO_GROUND.NO_RXN_PASS_THRU)
         {
             if (Physics2D.OverlapPoint(_transform.position, GL.mask_GROUND))
             {

@@ -84,7 +84,7 @@ public class FruitLogic : MonoBehaviour, IOwnHurtbox, IOwnHitbox, IGaleJumpable
   }
 
 
-  public void Initialize(int fruit_profile, string instruction, string object_code, string destroyed_GIS)
+  public void Initialize(int fruit_profile, string instruction, string object_code = null, string destroyed_GIS = null)
   {
     _instruction = instruction;
     _object_code = object_code;

@@ -145,7 +145,7 @@ public class CustomParticleLogic : MonoBehaviour {
 
     public void SetMotion_CustomTweens(Vector3 travel_distance, float particle_duration, float alpha_fade_threshold, float rotate_amt,
                                        Vector3 min_scale, Vector3 max_scale, float start_time_in_simulation,
-                                       Vector3 gravity_displacement, int tween_type) {
+                                       Vector3 gravity_displacement, int tween_type = 0) {
         PARTICLE_COUNTER++;
         _using_custom_motion = true;
         _rb.isKinematic = true;

@@ -172,7 +172,7 @@ public class ItemGridLogic : MonoBehaviour
         _cursor_in_left_pane = true;
         _cursor_index = 0;
         // Grid Transitions
-        if (summon_style == MenuLogic.SUMMON_STYLE.TRANSITION)
+        if (summon_style == MenuLogic.SUMMON_STYLE.FROM_NOTHING)
         {
             _transform.localPosition = _GRID_TRANS_OUT_POS;
             LeanTween.moveLocal(_transform.gameObject, _GRID_TRANS_IN_POS, MenuLogic.ANIM_STANDARD_TIME).setDelay(MenuLogic.ANIM_STANDARD_TIME).
@@ -419,7 +419,7 @@ public class ItemGridLogic : MonoBehaviour
                 {
                     case MenuLogic.MENU_TYPE.P1_TOOLS_ITEMS:
                     case MenuLogic.MENU_TYPE.P2_TOOLS_ITEMS:
-                        SaveFile.SAVE_DATA_TYPE used_set = _cursor_in_left_pane ? SaveFile.SAVE_DATA_TYPE.L_ARRAY : SaveFile.SAVE_DATA_TYPE.R_ARRAY;
+                        SaveFile.SAVE_DATA_TYPE used_set = _cursor_in_left_pane ? SaveFile.SAVE_DATA_TYPE.ITEMS : SaveFile.SAVE_DATA_TYPE.TOOLS;
                         _swap_num_slots_unchanged = PT2.save_file.SwapItemOrTools(used_set, _cursor_index, _swap_index);
                         break;
                 }
@@ -507,7 +507,7 @@ public class ItemGridLogic : MonoBehaviour
     {
         int[] arr = PT2.save_file.FetchData(this.current_menu_type, left_pane: _cursor_in_left_pane);
         int data_ID = arr[_cursor_index];
-        DebugTexter.Inform("TODO: Gale wore armor " + data_ID + "! Implement new armor changes", color_ref: GL.green_color);
+        DebugTexter.Inform("TODO: Gale wore armor " + data_ID + "! Implement new armor changes", hex_color: GL.green_color);
     }
     public void FromSubCommands_Discard()
     {

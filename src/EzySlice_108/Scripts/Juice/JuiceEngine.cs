@@ -90,14 +90,14 @@ public class JuiceEngine : MonoBehaviour
             false, add_initial_delay);
     }
 
-    public void J_ScaleSineWobbleAdvanced(Transform graphic_transform, Vector3 base_scale, float duration = 0.25f,
-        float stretch_add = 0.15f, int num_iterations = 2, int xy_x_y = 0, bool converge_to_zero = true, LeanTweenType tween_type = LeanTweenType.linear,
+    public void J_ScaleSineWobbleAdvanced(Transform graphic_transform, Vector3 base_scale, float time = 0.25f,
+        float amplitude = 0.15f, int num_iterations = 2, int xy_x_y = 0, bool and_reset = true, LeanTweenType tween_type = LeanTweenType.linear,
         Action complete_callback = null, float tween_offset = 0f, float add_initial_delay = 0f)
     {
 
         JuiceSlaveLogic juice_slave = juice_slave_prefab.Spawn();
 
-        juice_slave.SetScaleSineTween(graphic_transform, duration, xy_x_y, tween_offset, tween_offset + (2 * num_iterations), stretch_add, converge_to_zero, base_scale, tween_type, complete_callback,
+        juice_slave.SetScaleSineTween(graphic_transform, time, xy_x_y, tween_offset, tween_offset + (2 * num_iterations), amplitude, and_reset, base_scale, tween_type, complete_callback,
             true, add_initial_delay);
 
     }
@@ -113,12 +113,12 @@ public class JuiceEngine : MonoBehaviour
     }
 
     public void J_ShakeAdvanced(Transform target_transform, Vector3 anchor_point, 
-        float duration = 0.25f, float shake_intensity = 0.0625f, int xy_x_y = 0,
+        float time = 0.25f, float speed = 0.0625f, int xy_x_y = 0,
         bool slow_shake = false, LeanTweenType tween_type = LeanTweenType.linear, Action complete_callback = null,
         float add_initial_delay = 0f, bool time_dependent = true)
     {
         JuiceSlaveLogic juice_slave = juice_slave_prefab.Spawn();
-        juice_slave.SetShakeTween(target_transform, duration, shake_intensity, 
+        juice_slave.SetShakeTween(target_transform, time, speed, 
             xy_x_y, anchor_point, slow_shake, LeanTweenType.linear, add_initial_delay, time_dependent, complete_callback);
 
     }
@@ -133,7 +133,7 @@ public class JuiceEngine : MonoBehaviour
 
     }
 
-    public void J_BlinkFlash(SpriteRenderer sprite, bool using_palette_material, 
+    public void J_BlinkFlash(SpriteRenderer sprite, bool using_palette_material = false, 
         float duration = 0.8f, LeanTweenType tween_type = LeanTweenType.linear, Action complete_callback = null)
     {
         JuiceSlaveLogic juice_slave = juice_slave_prefab.Spawn();

@@ -316,8 +316,8 @@ public class SpiderLogic : MonoBehaviour, IOwnHurtbox, IGaleJumpable, IMessageIn
             _my_looping_audio = null;
 
             PT2.save_file.OC_WriteAndDoGisCmd(_object_code, _defeated_GIS, _transform.position);
-            GL.C_DisownStickies(_transform, DIRECTION.UP, attack_result.knock_back);
-            PT2.item_gen.CreateCarcass(Item.TYPE.SPIDER_P1_ADULT, _transform.position, 1.5f * attack_result.knock_back);
+            GL.C_DisownStickies(_transform, (int)DIRECTION.UP, attack_result.knock_back);
+            PT2.item_gen.CreateCarcass(3, _transform.position, 1.5f * attack_result.knock_back);
             PT2.sound_g.PlayUncommonSfx("spider_hit", _transform.position, 1f, 0.65f, GL.M_RandomPitch(1f, 0.5f));
 
             gameObject.Recycle();

@@ -400,7 +400,7 @@ public class VarmintLogic : MonoBehaviour, IOwnHurtbox, IMessageInterface
         PT2.save_file.OC_WriteAndDoGisCmd(_object_code, null, _transform.position);
         PT2.item_gen.DisplayNumber(_transform.position, attack_result.final_damage_transferred, DamageNumberLogic.DISPLAY_STYLE.POPUP_AND_FALL);
         PT2.sound_g.PlayUncommonSfx("bat_death", _transform.position);
-        PT2.item_gen.CreateCarcass(Item.TYPE.P1_BAT, _transform.position, 1.5f * attack_result.knock_back, false, false, "P1_CAVE_BAT");
+        PT2.item_gen.CreateCarcass(-1, _transform.position, 1.5f * attack_result.knock_back, false, false, "P1_CAVE_BAT");
 
         gameObject.Recycle();
         return true;
@@ -410,7 +410,7 @@ public class VarmintLogic : MonoBehaviour, IOwnHurtbox, IMessageInterface
     {
         GL.E_AlertNearbyAllies(833, _transform.position, new Vector2(25f, 22f));
         PT2.item_gen.DisplayNumber(_transform.position, attack_result.final_damage_transferred, DamageNumberLogic.DISPLAY_STYLE.POPUP_AND_FALL);
-        PT2.item_gen.CreateCarcass(Item.TYPE.P1_BEE, _transform.position, 1.5f * attack_result.knock_back, false, false, "P1_BEE");
+        PT2.item_gen.CreateCarcass(-2, _transform.position, 1.5f * attack_result.knock_back, false, false, "P1_BEE");
 
         for (int a = 0; a < 5; ++a)
             PT2.p_g.GenerateCustomParticles(ParticleGenerator.C_PART.LINGERING_PARTICLE, GL.M_GetLocationWithDevi(_transform.position, Vector2.one), 3, GL.M_GetRandomVec2(1f), DIRECTION.NONE, "fff799");

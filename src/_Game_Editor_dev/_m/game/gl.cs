@@ -23,6 +23,7 @@ public static class GL
 	public static Vector3 flipped_x = new Vector3(-1, 1, 1);
 	public static Vector2 vector2_down = new Vector2(0, -1);
 	public const float level_transition_time = .3f;
+	public const float BTU_pix = 1f / 48f;
 	public static string white_color = "ffffff";
 	public static string black_color = "000000";
 	public static string red_color = "ff0000";
@@ -887,7 +888,7 @@ public static class GL
 	/// <summary>
 	/// Given GameObject, check if a gale has made parent-child contact
 	/// </summary>
-	public static void C_DisownStickies(Transform potential_carrier, int expected_children, Vector2 parents_knockback)
+	public static void C_DisownStickies(Transform potential_carrier, int expected_children = 0, Vector2 parents_knockback = default(Vector2))
 	{
 		if (potential_carrier.childCount == expected_children)
 		{

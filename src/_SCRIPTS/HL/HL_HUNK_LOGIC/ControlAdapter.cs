@@ -277,7 +277,7 @@ public class ControlAdapter : MonoBehaviour
             }
             if (this.ALT_TOOL_PRESSED)
             {
-                PT2.gale_script.DebugCommand(GaleHunk.COMMAND_MODE.SET_STATE_IDLE);
+                PT2.gale_script.DebugCommand(11); // set state idle: neither hero has this command
             }
 
         }
@@ -287,12 +287,12 @@ public class ControlAdapter : MonoBehaviour
             if (Input.GetKeyDown(KeyCode.Alpha1))
             {
                 DebugTexter.Inform("Set Gale Lifting Power = 4", GL.red_color);
-                PT2.gale_script.DebugCommand(GaleHunk.COMMAND_MODE.SET_GALE_LIFT);
+                PT2.gale_script.DebugCommand(5);
             }
             if (Input.GetKeyDown(KeyCode.Alpha2))
             {
                 DebugTexter.Inform("Set Gale Lifting Power = 7", GL.red_color);
-                PT2.gale_script.DebugCommand(GaleHunk.COMMAND_MODE.SET_GALE_CARRY);
+                PT2.gale_script.DebugCommand(6);
             }
         }
     }
@@ -304,12 +304,12 @@ public class ControlAdapter : MonoBehaviour
             if (Input.GetKeyDown(KeyCode.Alpha1))
             {
                 DebugTexter.Inform("Set Gale Sprite Material to AdaptiveLightsGroup", GL.red_color);
-                PT2.gale_script.DebugCommand(GaleHunk.COMMAND_MODE.GALE_SET_ADAPTIVE_LIGHT);
+                PT2.gale_script.DebugCommand(0);
             }
             else if (Input.GetKeyDown(KeyCode.Alpha2))
             {
                 DebugTexter.Inform("Set Gale Sprite Material to AlwaysBrightGroup", GL.red_color);
-                PT2.gale_script.DebugCommand(GaleHunk.COMMAND_MODE.GALE_SET_BRIGHT_LIGHT);
+                PT2.gale_script.DebugCommand(1);
             }
             else if (Input.GetKeyDown(KeyCode.Alpha3))
             {

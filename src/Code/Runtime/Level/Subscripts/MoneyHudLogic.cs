@@ -63,7 +63,7 @@ public class MoneyHudLogic : MonoBehaviour
 	/// <param name="do_number_scrolling">Should we count towards our new money value.</param>
 	public void UpdateGraphic (PickupLogic.PICKUP_CLASS pickup_class,
 								int old_value_for_currency,
-								bool do_number_scrolling)
+								bool do_number_scrolling = true)
 	{	// Acquire changes to currency.
 		_dest_display_amt = PT2.save_file.GetInt(PickupLogic.PICKUP_to_INTEGER_INDEX_map[pickup_class]);
 

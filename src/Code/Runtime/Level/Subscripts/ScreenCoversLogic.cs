@@ -58,7 +58,7 @@ public class ScreenCoversLogic : MonoBehaviour
 				new Vector3(_x_coverage_scale, time_in_tween*_y_coverage_scale, 1f);	}
 
 
-   		public void HazeScreen (string haze_screen_color, float alpha, float transition_time, float hold_time)
+   		public void HazeScreen (string haze_screen_color, float alpha, float transition_time, float hold_time = 0.25f)
    		{
    			LeanTween.cancel(_haze_sprite.gameObject);
    			LeanTween.color(_haze_sprite.gameObject, GL.C_HexToColor(haze_screen_color, (byte)(255 * alpha)), transition_time);

@@ -411,7 +411,7 @@ public class KeeperGunnerLogic : MonoBehaviour, IOwnHurtbox, IOwnHitbox, IGaleJu
 		
 		// Spawn a bullet
 		ProjectileLogic proj = PT2.item_gen.SummonProjectile(eye);
-		PT2.sound_g.PlayCommonSfx(PuppyTail2.SoundGenerator.C_SFX.EXPLOSION_1, _transform.position, 1f, 0.95f, GL.M_RandomPitch(GL.M_RandomPitch(1f, 0.1f), 0.1f));
+		PT2.sound_g.PlayCommonSfx(7, _transform.position, 1f, 0.95f, GL.M_RandomPitch(GL.M_RandomPitch(1f, 0.1f), 0.1f));
 		proj.SetProjectileType(ProjectileLogic.PROJECTILE_TYPE.RED_LASER_BEAM);
 		proj.SetMovement(ProjectileLogic.PROJECTILE_MOVE.STRAIGHT, 31f * norm_dir, angle, angle);
 		proj.SimulateForward(0, true, 2f);

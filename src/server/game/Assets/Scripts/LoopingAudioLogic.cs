@@ -32,7 +32,7 @@ public class LoopingAudioLogic : MonoBehaviour
     }
 
     public void SetUp(bool use_common_sfx, int common_sfx_id, string uncommon_sfx_name,
-        bool loop_audio, float max_vol =1f, float pan_level = .95f, float pitch_level = 1f,
+        bool loop_audio = true, float max_vol =1f, float pan_level = .95f, float pitch_level = 1f,
         float max_distance = 50f, bool linear_rolloff = true)
     {
 

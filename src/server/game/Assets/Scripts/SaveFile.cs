@@ -475,7 +475,7 @@ public class SaveFile
         }
     }
 
-    public int[] FetchData(MenuLogic.MENU_TYPE menu_type, bool is_left_pane, string data_range)
+    public int[] FetchData(MenuLogic.MENU_TYPE menu_type, bool left_pane = true, string extra_data = null)
     {
         switch (menu_type)
         {
@@ -488,7 +488,7 @@ public class SaveFile
                 
             case MenuLogic.MENU_TYPE.P1_TOOLS_ITEMS:
             case MenuLogic.MENU_TYPE.P2_TOOLS_ITEMS:
-                if (is_left_pane) { return _item_IDs; }
+                if (left_pane) { return _item_IDs; }
                 else { return _tool_IDs; }
                 
             case MenuLogic.MENU_TYPE.P1_STATUS:
@@ -697,7 +697,7 @@ public class SaveFile
     }
 
     // OC_* Functions
-    public bool OC_ShouldISpawn(string object_code, string ql_condition)
+    public bool OC_ShouldISpawn(string object_code, string ql_condition = null)
     {
         // If QL is null, spawn unless the OC was written
         if (string.IsNullOrEmpty(ql_condition))

@@ -46,7 +46,7 @@ public class ConsoleInitializer : MonoBehaviour
     public string GaleCmd(params string[] args)
     {
         int action_type = int.Parse(args[0]);
-        PT2.gale_script.DebugCommand((GaleHunk.COMMAND_MODE)action_type);
+        PT2.gale_script.DebugCommand(action_type);
 
         if (action_type == 0) { return "Changed Gale's Lighting: AllBright"; }
         if (action_type == 1) { return "Changed Gale's Lighting: Adaptive"; }
