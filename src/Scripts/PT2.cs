@@ -66,6 +66,8 @@ public static class PT2
                 game_board = go.GetComponent<GameBoardLogic>();
             } else if (go.name == "ScreenCovers") {
                 screen_covers = go.GetComponent<ScreenCoversLogic>();
+            } else if (go.name == "BatteryHud") {
+                hud_battery = go.GetComponent<BatteryHudLogic>();
             }
         }
 
@@ -76,6 +78,9 @@ public static class PT2
 
         DB.InitializeDB();
         Hurtbox.Load_IPEAS_RxnsFromCSV();
+        sound_g.LoadAllCommonSfx(IS_PHO_2);
+        PickupLogic.LoadPickupClassDefinitions(IS_PHO_2);
+        StartUp();
 
         sprite_lib = GameObject.Find("SpriteLoader").GetComponent<SpriteLib>();
         sprite_lib.LoadItemSprites(IS_PHO_2);

@@ -40,6 +40,7 @@ public class LeanTween : MonoBehaviour
 
     // The number of tweens running (the game reads it as a measure of load).
     public static int maxSearch { get { return tweens.Count; } }
+    internal static void EngineReset() { tweens.Clear(); }
 
     static LTDescr Add(LTDescr.Kind kind, GameObject go, float time)
     {

@@ -31,6 +31,21 @@ namespace UnityEngine
         public static bool MakingPrefabs { get { return making_prefabs; } set { making_prefabs = value; } }
         public static void Hold(IEnumerable<KeyCode> keys) { Input.held = new HashSet<KeyCode>(keys); }
         public static int FrameCount { get; private set; }
+        /// <summary>The first scene object of that name, active or not (for the host's `show`).</summary>
+        public static GameObject FindAny(string name) { return objects.Find(go => go.in_scene && !go.destroyed && go.name == name); }
+        /// <summary>Drops every object, tween and physics contact, and restarts the clock (a new game in the same process).</summary>
+        public static void Reset()
+        {
+            foreach (GameObject go in objects) go.destroyed = true;
+            foreach (Component c in components) c.destroyed = true;
+            objects.Clear(); components.Clear(); to_destroy.Clear(); timed_destroy.Clear();
+            fixed_accumulator = scaled_time = fixed_time = 0;
+            Time.time = 0; Time.timeScale = 1;
+            Input.held.Clear();
+            Random.InitState(0);
+            LeanTween.EngineReset();
+            Physics2D.EngineReset();
+        }
 
         public static void Frame()
         {
