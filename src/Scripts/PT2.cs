@@ -1417,6 +1417,7 @@ public static class PT2
                     break;
                 }
 
+                case "alpha_fade":
                 case "alpha_fade_tiles":
                 {
                     _GIS_HandleAlphaFadeTiles(sub_args);

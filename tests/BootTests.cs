@@ -1,0 +1,28 @@
+using UnityEngine;
+using Xunit;
+
+public class BootTests
+{
+    [Fact]
+    public void P2BootsWithItsHudsInventoryAndSavedRoom()
+    {
+        GameObject hero = Play.Boot(p1: false);
+        Assert.NotNull(hero.GetComponent<GaleLogic>());
+        Assert.True(PT2.IS_PHO_2);
+        Assert.NotNull(PT2.hud_battery);
+        Assert.NotNull(PT2.save_file);
+        Assert.Equal(PT2.save_file.DEBUG_save_room, LevelBuildLogic.level_name);
+        Assert.Contains("[text] CapacityText: Capacity:", Play.Printed());
+        Assert.Contains("added 1 Apple", Play.Run("console item 45"));
+    }
+
+    [Fact]
+    public void P1BootsWithFullHearts()
+    {
+        GameObject hero = Play.Boot(p1: true);
+        Assert.NotNull(hero.GetComponent<GaleLogicOne>());
+        Assert.False(PT2.IS_PHO_2);
+        Assert.Contains("[text] HPDisplay: 30", Play.Printed());
+        Assert.Equal(PT2.save_file.DEBUG_save_room, LevelBuildLogic.level_name);
+    }
+}
