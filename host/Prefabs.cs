@@ -97,6 +97,7 @@ public static class Prefabs
         Hurtbox hb = g.AddComponent<Hurtbox>();
         hb.logic_holder = root.transform;
         hb.team_orientation = team;
+        hb.poise = 1f; // the prefabs' knock-back divisor (0 would make NaN knock-backs)
         return hb;
     }
 
@@ -341,7 +342,7 @@ public static class Prefabs
         Circle(go, 0.3f, true);
         Graphic(go, false, "Graphic", false);
         Hurtbox self = go.AddComponent<Hurtbox>();
-        self.logic_holder = go.transform; self.team_orientation = TEAM.NEUTRAL;
+        self.logic_holder = go.transform; self.team_orientation = TEAM.NEUTRAL; self.poise = 1f;
         Finish<SnapTrapLogic>(go);
 
         Enemy<MineLogic>(1f, 1f, true, true, false);

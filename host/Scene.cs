@@ -283,13 +283,14 @@ public static class Scene
         Box(hurtbox.gameObject, w, h, 0f, 0f, true);
         hurtbox.logic_holder = hero.transform;
         hurtbox.team_orientation = Hitbox.TEAM_ORIENTATION.FRIENDLY;
+        hurtbox.poise = 1f;
         return hero;
     }
 
     static SpriteRenderer Graphic(Transform parent, string controller, Type events)
     {
         GameObject g = Obj("Graphic", parent, typeof(SpriteRenderer), typeof(Animator), typeof(DPSpritePalette), events);
-        g.GetComponent<Animator>().runtimeAnimatorController = Resources.Load<RuntimeAnimatorController>("Animations/Gale/" + controller);
+        g.GetComponent<Animator>().runtimeAnimatorController = Resources.Load<RuntimeAnimatorController>("Animations/" + controller);
         Sr("ItemSprite", g.transform, 0f, 1.5f);
         return g.GetComponent<SpriteRenderer>();
     }
@@ -319,7 +320,7 @@ public static class Scene
         GaleLogic gale = hero.GetComponent<GaleLogic>();
         gale._hurtbox = hero.GetComponentInChildren<Hurtbox>();
         gale.original_texture = new Texture2D(64, 64, TextureFormat.RGBA32, false);
-        Graphic(Obj("GraphicHolder", t).transform, "gale_p2", typeof(GaleSpriteScript)).GetComponent<GaleSpriteScript>().gale_logic = gale;
+        Graphic(Obj("GraphicHolder", t).transform, "GaleLogic", typeof(GaleSpriteScript)).GetComponent<GaleSpriteScript>().gale_logic = gale;
         Sr("AimReticule1", t);
         Sr("AimReticule2", t);
         Sr("AimReticule3", t);
@@ -347,7 +348,7 @@ public static class Scene
         GaleLogicOne gale = hero.GetComponent<GaleLogicOne>();
         gale._hurtbox = hero.GetComponentInChildren<Hurtbox>();
         gale.original_texture = new Texture2D(64, 64, TextureFormat.RGBA32, false);
-        Graphic(t, "gale_p1", typeof(SpriteEventScript));
+        Graphic(t, "GaleLogicOne", typeof(SpriteEventScript));
         Sr("AimReticule", t);
         HeroHitbox(t, "Hitbox_front", 1.25f, 1f, 0.8f, 0f);
         HeroHitbox(t, "Hitbox_air", 1.5f, 1.25f, 0.5f, 0f);

@@ -23,7 +23,7 @@ public static class Play
     }
 
     /// <summary>Runs each line (hold / frames / console / show) and returns the last answer.</summary>
-    public static string Run(params string[] lines) { return lines.Select(GameHost.Run).LastOrDefault(); }
+    public static string Run(params string[] lines) { return lines.Select(GameHost.Run).ToArray().LastOrDefault(); }
 
     /// <summary>What the game printed since the boot (or since the last call of Printed(true)).</summary>
     public static string Printed(bool clear = false)

@@ -334,7 +334,7 @@ public class LevelBuildLogic : MonoBehaviour
     static void _RegisterName(Dictionary<string, string> a, Transform t)
     {
         string name;
-        if (a.TryGetValue("name", out name)) PT2.director.name_transform_map[name] = t;
+        if (a.TryGetValue("name", out name)) { PT2.director.name_transform_map[name] = t; t.name = name; }
     }
 
     #endregion

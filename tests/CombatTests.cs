@@ -1,0 +1,109 @@
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+public class CombatTests
+{
+    static int Hp(Transform enemy) { return (int)typeof(P1WarriorLogic).GetField("hp", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(enemy.GetComponent<P1WarriorLogic>()); }
+
+    // Opens the pause grid, moves LeftArrow n times (into the tools pane), equips the tool under the cursor, closes.
+    static void EquipTool(int lefts)
+    {
+        Play.Run("hold Return", "frames 1", "hold", "frames 30");
+        for (int i = 0; i < lefts; i++) Play.Run("hold LeftArrow", "frames 1", "hold", "frames 10");
+        Play.Run("hold D", "frames 1", "hold", "frames 30", "hold D", "frames 1", "hold", "frames 30", "hold Return", "frames 1", "hold", "frames 30");
+    }
+
+    static Transform BanditAhead(GameObject hero, float dx)
+    {
+        Play.Run("console load p1_cave 0", "frames 120");
+        Transform bandit = PT2.director.name_transform_map["bandit"];
+        Play.Run("console gis put,gale,vec3(" + (bandit.position.x - dx) + "/" + (hero.transform.position.y + 0.3f) + "/0)");
+        Play.Run("hold RightArrow", "frames 2", "hold", "frames 5");
+        return bandit;
+    }
+
+    [Fact]
+    public void MeleeComboHitsABanditWhoLosesHpWithAnIpeasReaction()
+    {
+        GameObject hero = Play.Boot(p1: true);
+        Transform bandit = BanditAhead(hero, 1.5f);
+        Play.Printed(true);
+        Play.Run("hold D", "frames 2", "hold", "frames 10");
+        int after_one = Hp(bandit);
+        Play.Run("hold D", "frames 2", "hold", "frames 10", "hold D", "frames 2", "hold", "frames 10");
+        Assert.True(after_one < 40, "first strike: " + after_one);
+        Assert.True(Hp(bandit) < after_one, "combo strike: " + Hp(bandit));
+        Assert.Contains("vs HIDE: target alive", Play.Printed());
+    }
+
+    [Fact]
+    public void ABanditStrikesGaleAndTheHeartsHudCountsDown()
+    {
+        GameObject hero = Play.Boot(p1: true);
+        BanditAhead(hero, 5f);
+        Play.Printed(true);
+        Play.Run("frames 200");
+        int hp = PT2.gale_interacter.stats.hp;
+        Assert.True(hp < 30, "hp " + hp);
+        Assert.Contains("[text] HPDisplay: " + hp, Play.Printed());
+    }
+
+    [Fact]
+    public void FallingIntoVillageWaterDrownsGaleBackToTheCheckpoint()
+    {
+        GameObject hero = Play.Boot(p1: true);
+        Play.Run("console load p1_village 0", "frames 120", "console gis put,gale,vec3(15/8.3/0)");
+        Play.Run("hold RightArrow", "frames 80", "hold", "frames 10");
+        Assert.True(hero.transform.position.y < 6f && hero.transform.position.x > 21f, "in the pit: " + hero.transform.position);
+        Play.Run("frames 240");
+        Assert.Equal(new Vector3(16f, 8.219f, 0f).ToString(), hero.transform.position.ToString());
+        Assert.Equal(25, PT2.gale_interacter.stats.hp);
+        Assert.Contains("[text] HPDisplay: 25", Play.Printed());
+    }
+
+    [Fact]
+    public void TheFlashlightToolTurnsOnAndOffWithF()
+    {
+        Play.Boot(p1: false);
+        EquipTool(1);
+        Assert.Equal(32, PT2.save_file.tool_hud_ID);
+        Assert.Contains("active=False", Play.Run("show GaleFlashlight"));
+        Play.Run("hold F", "frames 3", "hold", "frames 10");
+        Assert.Contains("active=True", Play.Run("show GaleFlashlight"));
+        Play.Run("hold F", "frames 3", "hold", "frames 10");
+        Assert.Contains("active=False", Play.Run("show GaleFlashlight"));
+    }
+
+    [Fact]
+    public void ABombIsLiftedWithFThrownWithDAndBlowsUp()
+    {
+        GameObject hero = Play.Boot(p1: true);
+        Play.Run("console item 49");
+        EquipTool(1);
+        Assert.Equal(49, PT2.save_file.tool_hud_ID);
+        Play.Run("hold F", "frames 2", "hold", "frames 20");
+        GameObject bomb = Play.Find("BoxLogic(Clone)");
+        Assert.True(bomb.transform.position.y > hero.transform.position.y + 0.8f, "held over the head: " + bomb.transform.position);
+        Play.Run("hold RightArrow D", "frames 2", "hold", "frames 40");
+        Assert.True(bomb.transform.position.x > hero.transform.position.x + 5f, "thrown: " + bomb.transform.position);
+        Play.Printed(true);
+        Play.Run("frames 260");
+        Assert.False(bomb.activeInHierarchy);
+        Assert.Contains("ipeas: P1_BOMB vs ", Play.Printed());
+    }
+
+    [Fact]
+    public void ASlingshotRockFliesIntoABandit()
+    {
+        GameObject hero = Play.Boot(p1: true);
+        Play.Run("console item 46");
+        Transform bandit = BanditAhead(hero, 5f);
+        EquipTool(3);
+        Assert.Equal(46, PT2.save_file.tool_hud_ID);
+        Play.Printed(true);
+        Play.Run("hold F", "frames 2", "hold", "frames 40", "hold F", "frames 2", "hold", "frames 10");
+        Assert.Equal(35, Hp(bandit));
+        Assert.Contains("ipeas: P1_ROCK vs HIDE: target alive", Play.Printed());
+    }
+}

@@ -1,0 +1,146 @@
+using UnityEngine;
+using Xunit;
+
+public class EnemyTests
+{
+    /// <summary>Boots the game, loads the room and puts Gale dx tiles beside the named enemy; returns the enemy.</summary>
+    static Transform Near(bool p1, string room, string name, float dx)
+    {
+        GameObject hero = Play.Boot(p1);
+        Play.Run("console load " + room + " 0", "frames 120");
+        Transform t = PT2.director.name_transform_map[name];
+        Play.Run("console gis put,gale,vec3(" + (t.position.x + dx) + "/" + (hero.transform.position.y + 0.3f) + "/0)");
+        return t;
+    }
+
+    static int Hp { get { return PT2.gale_interacter.stats.hp; } }
+
+    [Fact]
+    public void CaveSlugHurtsGaleTheBeeFliesItsRouteAndTheBatDives()
+    {
+        Transform slug = Near(true, "p1_cave", "slug", -2f);
+        Transform bee = PT2.director.name_transform_map["bee"], bat = PT2.director.name_transform_map["cave_bat"];
+        float slug_x = slug.position.x, bee_x = bee.position.x;
+        Play.Run("frames 150");
+        Assert.True(Hp < 30);
+        Assert.NotEqual(slug_x, slug.position.x);
+        Assert.True(bee.position.x > bee_x + 1f);
+        Play.Run("console gis put,gale,vec3(28/17/0)", "frames 140");
+        Assert.True(bat.position.y < 16f);
+    }
+
+    [Fact]
+    public void FlySentryHoversOverGale()
+    {
+        Transform sentry = Near(false, "p2_lab", "fly_sentry", -3f);
+        float gale_x = PT2.gale_interacter.transform.position.x, far = Mathf.Abs(sentry.position.x - gale_x);
+        Play.Run("frames 90");
+        Assert.True(Mathf.Abs(sentry.position.x - gale_x) < far - 0.5f);
+    }
+
+    [Fact]
+    public void KeeperGunnerPatrols()
+    {
+        Transform gunner = Near(false, "p2_lab", "gunner", -3f);
+        float x = gunner.position.x;
+        Play.Run("frames 60");
+        Assert.True(gunner.position.x > x + 2f);
+        Assert.Equal(1f, gunner.localScale.x);
+    }
+
+    [Fact]
+    public void BanditStrikesGale()
+    {
+        Transform bandit = Near(true, "p1_cave", "bandit", -3f);
+        Play.Run("frames 100");
+        Assert.True(Hp < 30);
+        Assert.True(bandit.position.x < 140f);
+    }
+
+    [Fact]
+    public void ToadHopsOntoGale()
+    {
+        Transform toad = Near(true, "p1_cave", "toad", -3f);
+        Play.Run("frames 100");
+        Assert.True(Hp < 30);
+        Assert.True(toad.position.x < 107f);
+    }
+
+    [Fact]
+    public void SlimeCreepsToGaleAndHurtsHer()
+    {
+        Transform slime = Near(true, "p1_cave", "slime", -3f);
+        Play.Run("frames 170");
+        Assert.True(Hp < 30);
+        Assert.True(slime.position.x < 123f);
+    }
+
+    [Fact]
+    public void DrakeWhelpBurrowsToGaleAndBites()
+    {
+        Transform whelp = Near(true, "p1_cave", "whelp", -3f);
+        Play.Run("frames 150");
+        Assert.True(Hp < 30);
+        Assert.True(whelp.position.x < 187f);
+    }
+
+    [Fact]
+    public void WebSpiderDropsOnItsThreadToGaleBelow()
+    {
+        Transform spider = Near(true, "p1_cave", "web_spider", 0f);
+        Play.Run("console gis put,gale,vec3(76/17/0)", "frames 40");
+        Assert.True(spider.position.y < 19f);
+    }
+
+    [Fact]
+    public void FlyerMineSinksTowardGale()
+    {
+        Transform mine = Near(true, "p1_cave", "flyer_mine", 0f);
+        Play.Run("console gis put,gale,vec3(92/12/0)", "frames 160");
+        Assert.True(mine.position.y < 12f);
+    }
+
+    [Fact]
+    public void SpiderTurnsOnItsPerch()
+    {
+        Transform spider = Near(false, "p2_lab", "spider", -1.5f);
+        Play.Run("frames 80");
+        Assert.NotEqual(270f, spider.eulerAngles.z, 0);
+    }
+
+    [Fact]
+    public void SecurityCamSweeps()
+    {
+        Transform cam = Near(false, "p2_lab", "security_cam", -6f);
+        float angle = cam.eulerAngles.z;
+        Play.Run("frames 100");
+        Assert.NotEqual(angle, cam.eulerAngles.z, 0);
+    }
+
+    [Fact]
+    public void BossToadWakesWhenGaleComesNear()
+    {
+        Near(true, "p1_boss_toad", "boss_toad", -30f);
+        Play.Run("frames 30");
+        Assert.Equal("False", Play.Run("console ql SI_TRUE,103"));
+        Play.Run("console gis put,gale,name(boss_toad)+vec3(-10/0/0)", "frames 30");
+        Assert.Equal("True", Play.Run("console ql SI_TRUE,103"));
+    }
+
+    [Fact]
+    public void BossSlimeApproachesAndHurtsGale()
+    {
+        Transform slime = Near(true, "p1_boss_slime", "boss_slime", -6f);
+        Play.Run("frames 400");
+        Assert.True(Hp < 30);
+        Assert.True(slime.position.x < 31f);
+    }
+
+    [Fact]
+    public void BossKoboldWakesAndDashesAcrossTheArena()
+    {
+        Transform kobold = Near(true, "p1_boss_kobold", "boss_kobold", -3f);
+        Play.Run("frames 200");
+        Assert.True(kobold.position.x < 24f);
+    }
+}

@@ -1,0 +1,78 @@
+using UnityEngine;
+using Xunit;
+
+public class MovementTests
+{
+    static Vector3 After(GameObject hero, string keys, int frames)
+    {
+        Play.Run("hold " + keys, "frames " + frames);
+        return hero.transform.position;
+    }
+
+    [Fact]
+    public void GaleRunsJumpsLandsOnAOneWayDropsThroughRollsAndSprintsUpTheSlope()
+    {
+        GameObject hero = Play.Boot();
+        Vector3 start = hero.transform.position;
+        Vector3 p = After(hero, "RightArrow", 70);
+        Assert.True(p.x > start.x + 6f && Mathf.Abs(p.y - start.y) < 0.05f);
+        After(hero, "", 30);
+        Assert.True(After(hero, "S", 20).y > start.y + 2.5f);
+        p = After(hero, "", 40);
+        Assert.InRange(p.y - start.y, 2.9f, 3.1f);   // on the one-way platform
+        After(hero, "DownArrow", 30);
+        p = After(hero, "DownArrow S", 10);
+        p = After(hero, "DownArrow", 20);
+        Assert.InRange(p.y - start.y, -0.05f, 0.05f); // dropped through it back to the floor
+        float x = p.x;
+        After(hero, "DownArrow LeftShift", 10);
+        p = After(hero, "DownArrow", 30);
+        Assert.True(p.x > x + 4f && Mathf.Abs(p.y - start.y) < 0.05f); // rolled forward
+        After(hero, "", 70);
+        x = hero.transform.position.x;
+        p = After(hero, "LeftShift RightArrow", 60);
+        Assert.True(p.x > x + 3.5f && p.y > start.y + 1.5f, p + " " + x); // sprinted up the slope
+    }
+
+    [Fact]
+    public void GaleClimbsTheLadderAndJumpsOffOntoThePlatform()
+    {
+        GameObject hero = Play.Boot();
+        Play.Run("console load tutorial 4", "frames 60");
+        After(hero, "RightArrow", 30);
+        Vector3 p = After(hero, "RightArrow UpArrow", 90);
+        Assert.InRange(p.x, 43.8f, 44.2f);
+        p = After(hero, "UpArrow", 100);
+        Assert.InRange(p.y, 8.3f, 8.7f);              // held at the ladder's top, not falling
+        Assert.InRange(After(hero, "", 30).y, 8.3f, 8.7f);
+        After(hero, "S", 10);
+        After(hero, "RightArrow", 10);
+        p = After(hero, "", 40);
+        Assert.InRange(p.x, 43.5f, 48.5f);
+        Assert.InRange(p.y, 10.3f, 10.5f);            // standing on the platform
+    }
+
+    [Fact]
+    public void GaleBouncesOffTheSpider()
+    {
+        GameObject hero = Play.Boot();
+        Play.Run("console load p2_lab", "frames 90");
+        Transform spider = PT2.director.name_transform_map["spider"];
+        After(hero, "RightArrow", 100);
+        After(hero, "RightArrow S", 20);
+        float prev = hero.transform.position.y, low = -1f, peak = -1f;
+        bool falling = false;
+        for (int i = 0; i < 24 && peak < 0f; i++)
+        {
+            float y = After(hero, "RightArrow", 2).y;
+            if (y < prev) falling = true;
+            else if (falling && y > prev + 0.05f) { low = prev; peak = y; }
+            prev = y;
+        }
+        Assert.True(low > spider.position.y + 1f);      // turned back up in the air, on top of the spider
+        Assert.True(peak > low);
+        Vector3 p = After(hero, "", 60);
+        Assert.True(p.x < spider.position.x - 0.5f);     // repelled back, landed beside it
+        Assert.True(spider.gameObject.activeInHierarchy);
+    }
+}
