@@ -217,6 +217,15 @@ public static class Prefabs
         Graphic(go, false, "Graphic", false);
         Finish<SpinScript>(go);
 
+        // the first commit's test props: a LeanTween box, a sliding animated sprite that vanishes when touched
+        go = Root<LeanTestLogic>();
+        go.AddComponent<SpriteRenderer>(); Box(go, 1f, 1f); Body(go, true, 0f);
+        Finish<LeanTestLogic>(go);
+
+        go = Root<TestScript>();
+        go.AddComponent<SpriteRenderer>(); Animate(go, "TestScript"); Box(go, 1f, 1f, true); Body(go, true, 0f);
+        Finish<TestScript>(go);
+
         go = Root<AONCLogic>();
         Hurt(go, TEAM.NEUTRAL);
         Finish<AONCLogic>(go);

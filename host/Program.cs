@@ -22,6 +22,7 @@ public static class GameHost
         }
         Engine.Reset();
         GameObject hero = Scene.Build(p1);
+        DebugTexter.Clear();    // a boot is a new run: no debug text left from the last one in this process
         Engine.Frame();
         return hero;
     }

@@ -4,7 +4,7 @@ using Xunit;
 
 public class CombatTests
 {
-    static int Hp(Transform enemy) { return (int)typeof(P1WarriorLogic).GetField("hp", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(enemy.GetComponent<P1WarriorLogic>()); }
+    static int Hp(Component c) { return (int)c.GetType().GetField("hp", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(c); }
 
     // Opens the pause grid, moves LeftArrow n times (into the tools pane), equips the tool under the cursor, closes.
     static void EquipTool(int lefts)
@@ -24,17 +24,16 @@ public class CombatTests
     }
 
     [Fact]
-    public void MeleeComboHitsABanditWhoLosesHpWithAnIpeasReaction()
+    public void GalesThreeHitComboLandsEachHitOnALabToadAgainstTheWall()
     {
-        GameObject hero = Play.Boot(p1: true);
-        Transform bandit = BanditAhead(hero, 1.5f);
+        Play.Boot(p1: false);
+        Play.Run("console load p2_lab 0", "frames 90", "console gis put,toad,vec3(157.4/8.2/0)", "console gis put,gale,vec3(156.4/8.4/0)");
+        Component toad = PT2.director.name_transform_map["toad"].GetComponent<GreenToadLogic>();
         Play.Printed(true);
-        Play.Run("hold D", "frames 2", "hold", "frames 10");
-        int after_one = Hp(bandit);
-        Play.Run("hold D", "frames 2", "hold", "frames 10", "hold D", "frames 2", "hold", "frames 10");
-        Assert.True(after_one < 40, "first strike: " + after_one);
-        Assert.True(Hp(bandit) < after_one, "combo strike: " + Hp(bandit));
-        Assert.Contains("vs HIDE: target alive", Play.Printed());
+        int[] hp = new int[3];
+        for (int i = 0; i < 3; i++) { Play.Run("hold D", "frames 2", "hold", "frames 12"); hp[i] = Hp(toad); }
+        Assert.Equal(new[] { 30, 20, 5 }, hp);
+        Assert.Contains("ipeas: GALE_METAL_WPN vs ", Play.Printed());
     }
 
     [Fact]
@@ -43,7 +42,7 @@ public class CombatTests
         GameObject hero = Play.Boot(p1: true);
         BanditAhead(hero, 5f);
         Play.Printed(true);
-        Play.Run("frames 200");
+        Play.Run("frames 150");
         int hp = PT2.gale_interacter.stats.hp;
         Assert.True(hp < 30, "hp " + hp);
         Assert.Contains("[text] HPDisplay: " + hp, Play.Printed());
@@ -63,9 +62,10 @@ public class CombatTests
     }
 
     [Fact]
-    public void TheFlashlightToolTurnsOnAndOffWithF()
+    public void TheFlashlightTogglesWithFAndAMineIsThrownWithFAndSetOffWithG()
     {
-        Play.Boot(p1: false);
+        GameObject hero = Play.Boot(p1: false);
+        Play.Run("console item 31");
         EquipTool(1);
         Assert.Equal(32, PT2.save_file.tool_hud_ID);
         Assert.Contains("active=False", Play.Run("show GaleFlashlight"));
@@ -73,6 +73,15 @@ public class CombatTests
         Assert.Contains("active=True", Play.Run("show GaleFlashlight"));
         Play.Run("hold F", "frames 3", "hold", "frames 10");
         Assert.Contains("active=False", Play.Run("show GaleFlashlight"));
+        EquipTool(2);
+        Assert.Equal(31, PT2.save_file.tool_hud_ID);
+        Play.Run("hold F", "frames 2", "hold", "frames 200");
+        GameObject mine = PT2.item_gen.gale_mines[0].gameObject;
+        Assert.True(mine.activeInHierarchy && mine.transform.position.x > hero.transform.position.x + 5f, "thrown: " + mine.transform.position);
+        Play.Printed(true);
+        Play.Run("hold G", "frames 2", "hold", "frames 90");
+        Assert.False(mine.activeInHierarchy);
+        Assert.Contains("ipeas: BOMB_BLAST vs ", Play.Printed());
     }
 
     [Fact]
@@ -94,7 +103,7 @@ public class CombatTests
     }
 
     [Fact]
-    public void ASlingshotRockFliesIntoABandit()
+    public void ASlingshotRockFliesIntoABanditAndAGunnersLaserIntoGale()
     {
         GameObject hero = Play.Boot(p1: true);
         Play.Run("console item 46");
@@ -103,7 +112,12 @@ public class CombatTests
         Assert.Equal(46, PT2.save_file.tool_hud_ID);
         Play.Printed(true);
         Play.Run("hold F", "frames 2", "hold", "frames 40", "hold F", "frames 2", "hold", "frames 10");
-        Assert.Equal(35, Hp(bandit));
+        Assert.Equal(35, Hp(bandit.GetComponent<P1WarriorLogic>()));
         Assert.Contains("ipeas: P1_ROCK vs HIDE: target alive", Play.Printed());
+        Play.Boot(p1: false);
+        Play.Run("console load p2_lab 0", "frames 90");
+        Play.Run("console gis put,gale,vec3(" + (PT2.director.name_transform_map["gunner"].position.x - 4f) + "/8.4/0)", "frames 240");
+        Assert.True(PT2.gale_interacter.stats.hp < 100, "hp " + PT2.gale_interacter.stats.hp);
+        Assert.Contains("ipeas: ELECTRIC_JOLT vs HIDE: target alive", Play.Printed());
     }
 }

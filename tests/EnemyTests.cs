@@ -93,28 +93,33 @@ public class EnemyTests
     }
 
     [Fact]
-    public void FlyerMineSinksTowardGale()
+    public void FlyerMineSinksTowardGaleAndExplodes()
     {
         Transform mine = Near(true, "p1_cave", "flyer_mine", 0f);
-        Play.Run("console gis put,gale,vec3(92/12/0)", "frames 160");
+        Play.Run("console gis put,gale,vec3(92/12/0)", "frames 200");
         Assert.True(mine.position.y < 12f);
+        Assert.False(mine.gameObject.activeInHierarchy);
+        Assert.True(Hp < 30);
     }
 
     [Fact]
-    public void SpiderTurnsOnItsPerch()
+    public void SpiderTurnsCrawlsToGaleAndBites()
     {
-        Transform spider = Near(false, "p2_lab", "spider", -1.5f);
-        Play.Run("frames 80");
+        Transform spider = Near(false, "p2_lab", "spider", -3f);
+        Play.Run("frames 200");
         Assert.NotEqual(270f, spider.eulerAngles.z, 0);
+        Assert.True(spider.position.x < 19f);
+        Assert.True(Hp < 100);
     }
 
     [Fact]
-    public void SecurityCamSweeps()
+    public void SecurityCamSweepsSpotsGaleAndZapsHer()
     {
-        Transform cam = Near(false, "p2_lab", "security_cam", -6f);
+        Transform cam = Near(false, "p2_lab", "security_cam", 5f);
         float angle = cam.eulerAngles.z;
-        Play.Run("frames 100");
+        Play.Run("frames 180");
         Assert.NotEqual(angle, cam.eulerAngles.z, 0);
+        Assert.True(Hp < 100);
     }
 
     [Fact]
@@ -142,5 +147,59 @@ public class EnemyTests
         Transform kobold = Near(true, "p1_boss_kobold", "boss_kobold", -3f);
         Play.Run("frames 200");
         Assert.True(kobold.position.x < 24f);
+    }
+
+    [Fact]
+    public void PeaceKeeperWakesWhenGaleComesNearAndFollowsHer()
+    {
+        Transform keeper = Near(false, "p2_boss", "peacekeeper", -4f);
+        Play.Run("frames 330");
+        Assert.True(keeper.position.x < 39.5f);
+    }
+
+    [Fact]
+    public void BossDrakeRisesForLootInItsArenaAndRolls()
+    {
+        Transform drake = Near(true, "p1_boss_drake", "boss_drake", -6f);
+        Play.Run("frames 60");
+        Assert.Equal(40f, drake.position.x);
+        Play.Run("console gis SPAWN_loot,1,pos$tmx(30/117)", "frames 800");
+        Assert.True(drake.position.x > 32f);
+        Assert.Contains("Here comes the roll!", Play.Printed());
+    }
+
+    [Fact]
+    public void TrapShootersFireAtGaleWhenSheStepsOnTheWeightSwitch()
+    {
+        Near(true, "p1_puzzle", "snake_statue", -10f);
+        Play.Run("frames 60");
+        Assert.True(Hp < 30);
+    }
+
+    [Fact]
+    public void RockMimicWakesWhenGaleStepsBesideItAndAttacks()
+    {
+        Transform mimic = Near(false, "p2_lab", "rock_mimic", -0.8f);
+        Play.Run("frames 300");
+        Assert.Equal(8f, mimic.position.y, 1);
+        Play.Run("frames 360");
+        Assert.True(Hp < 100 || Mathf.Abs(mimic.position.x - 100f) > 2f); // it charges into Gale or leaps at her (random)
+    }
+
+    [Fact]
+    public void LavaPuddleBurnsGaleWhoStepsIntoIt()
+    {
+        Play.Boot(true);
+        Play.Run("console load p1_cave 0", "frames 120", "console gis put,gale,tmx(18/118)", "frames 40");
+        Assert.True(Hp < 30);
+    }
+
+    [Fact]
+    public void SnapTrapClampsOnGaleWhoWalksIntoIt()
+    {
+        Transform trap = Near(false, "p2_lab", "snap_trap", -3f);
+        Play.Run("hold RightArrow", "frames 30", "hold", "frames 30");
+        Assert.True(Hp < 100);
+        Assert.Equal(PT2.gale_script.GetTransform(), trap.parent);
     }
 }

@@ -75,4 +75,23 @@ public class MovementTests
         Assert.True(p.x < spider.position.x - 0.5f);     // repelled back, landed beside it
         Assert.True(spider.gameObject.activeInHierarchy);
     }
+
+    [Fact]
+    public void GaleLiftsTheCrateOverHerHeadAndThrowsItAway()
+    {
+        GameObject hero = Play.Boot(true);
+        Play.Run("console load p1_village", "frames 90", "console gis put,gale,tmx(32.3/119)", "frames 30");
+        Transform crate = Play.Find("crate").transform;
+        After(hero, "R", 20);                         // grab
+        Vector3 p = After(hero, "R UpArrow", 50);      // lift it over her head
+        Assert.InRange(crate.position.x - p.x, -0.1f, 0.1f);
+        Assert.True(crate.position.y > p.y + 1.2f);
+        After(hero, "", 20);
+        Assert.InRange(crate.position.y - hero.transform.position.y, 1.2f, 1.6f); // still carried
+        After(hero, "D", 4);
+        p = After(hero, "", 40);
+        Assert.True(crate.position.x > p.x + 5f, crate.position + " " + p);     // flew away to the right
+        Assert.InRange(crate.position.y, p.y - 0.5f, p.y + 0.2f);                 // down on the ground
+        Assert.False(crate.gameObject.activeInHierarchy);                         // and broke there
+    }
 }

@@ -57,9 +57,7 @@ public class DebugTexter : MonoBehaviour {
         _text_expiration_times.Dequeue();
         _text_messages.Dequeue();
 
-        if (_text_messages.Count != 0) {
-            _ReconstructText();
-        }
+        _ReconstructText();
     }
 
     public static void Clear() {

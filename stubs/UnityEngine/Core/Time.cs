@@ -29,6 +29,9 @@ namespace UnityEngine
             now = new HashSet<KeyCode>(held);
             Axis("Horizontal", KeyCode.LeftArrow, KeyCode.RightArrow);
             Axis("Vertical", KeyCode.DownArrow, KeyCode.UpArrow);
+            // the project's D-pad axes (digital: -1/0/1 at once), on the same arrow keys
+            axes["dpad_LR"] = (now.Contains(KeyCode.RightArrow) ? 1 : 0) - (now.Contains(KeyCode.LeftArrow) ? 1 : 0);
+            axes["dpad_UD"] = (now.Contains(KeyCode.UpArrow) ? 1 : 0) - (now.Contains(KeyCode.DownArrow) ? 1 : 0);
         }
         static void Axis(string name, KeyCode negative, KeyCode positive)
         {
