@@ -49,12 +49,14 @@ public class EnemyTests
     }
 
     [Fact]
-    public void BanditStrikesGale()
+    public void SleepingZombotWakesAndStrikesGale()
     {
-        Transform bandit = Near(true, "p1_cave", "bandit", -3f);
+        Transform zombot = Near(true, "p1_cave", "zombot", -2f);
+        Play.Run("frames 40");
+        Assert.Equal(152f, zombot.position.x);          // still asleep
         Play.Run("frames 100");
+        Assert.True(zombot.position.x < 151.5f);        // woke and stepped to her
         Assert.True(Hp < 30);
-        Assert.True(bandit.position.x < 140f);
     }
 
     [Fact]
@@ -125,11 +127,14 @@ public class EnemyTests
     [Fact]
     public void BossToadWakesWhenGaleComesNear()
     {
-        Near(true, "p1_boss_toad", "boss_toad", -30f);
+        Transform toad = Near(true, "p1_boss_toad", "boss_toad", -30f);
         Play.Run("frames 30");
         Assert.Equal("False", Play.Run("console ql SI_TRUE,103"));
         Play.Run("console gis put,gale,name(boss_toad)+vec3(-10/0/0)", "frames 30");
         Assert.Equal("True", Play.Run("console ql SI_TRUE,103"));
+        Play.Run("frames 500"); // the wake-up roar lasts 250 fixed steps, then it crouches 1 s and leaps onto Gale
+        Assert.True(toad.position.x < 57f);
+        Assert.True(Hp < 30);
     }
 
     [Fact]

@@ -110,5 +110,11 @@ public class ItemsMenuTests
         Assert.Equal(before[0], after[0]);
         for (int i = 3; i < names.Length; i++) Assert.True(Mathf.Abs(after[i].x - before[i].x) > 1f, names[i] + " stayed at " + after[i]);
         for (int i = 0; i < names.Length; i++) Assert.InRange(after[i].y, 7f, 9f);
+        Transform leo = PT2.director.name_transform_map["leo"];     // paces 2 either side of x=40, resting 4 s at each end
+        Assert.InRange(after[1].x, 41.9f, 42.1f);
+        Play.Run("frames 190");
+        Assert.InRange(leo.position.x, 37.9f, 38.1f);
+        Assert.True(leo.localScale.x < 0f);                         // turned back to the left
+        Assert.Equal(before[0], PT2.director.name_transform_map["amanda"].position);
     }
 }

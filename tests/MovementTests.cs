@@ -50,6 +50,18 @@ public class MovementTests
         p = After(hero, "", 40);
         Assert.InRange(p.x, 43.5f, 48.5f);
         Assert.InRange(p.y, 10.3f, 10.5f);            // standing on the platform
+        Transform ladder = Play.Find("moving_ladder").transform;
+        Assert.Equal(ladder, PT2.director.name_transform_map["moving_ladder"]);
+        After(hero, "RightArrow", 76);                  // off the platform's end, down beside the moving ladder
+        After(hero, "", 150);
+        After(hero, "UpArrow S", 20);                   // jump into it as it comes by
+        p = After(hero, "UpArrow", 50);
+        Assert.InRange(p.y, 8.7f, 9.1f);              // caught it and climbed to its top
+        float x = p.x, dx = ladder.position.x - p.x;
+        p = After(hero, "", 30);
+        Assert.InRange(p.y, 8.7f, 9.1f);
+        Assert.True(Mathf.Abs(p.x - x) > 0.3f);         // rides along with it
+        Assert.InRange(ladder.position.x - p.x, dx - 0.05f, dx + 0.05f);
     }
 
     [Fact]

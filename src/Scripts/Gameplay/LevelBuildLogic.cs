@@ -381,6 +381,7 @@ public class LevelBuildLogic : MonoBehaviour
 
         GameObject go = prefab.Spawn(position);
         go.transform.localScale = prefab.transform.localScale;
+        go.name = prefab.name + "(Clone)";                   // a pooled object drops the room name it had before
         BoxLogic liftable = go.GetComponent<BoxLogic>();
         if (liftable != null) liftable.GaleCarry(false);      // a pooled liftable comes back landing on one-way platforms
         _level_objects.Add(go);
