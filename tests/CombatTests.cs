@@ -6,15 +6,6 @@ public class CombatTests
 {
     static int Hp(Component c) { return (int)c.GetType().GetField("hp", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(c); }
 
-    // Opens the pause grid, moves LeftArrow n times (into the tools pane) and DownArrow m times, equips the tool under the cursor, closes.
-    static void EquipTool(int lefts, int downs = 0)
-    {
-        Play.Run("hold Return", "frames 1", "hold", "frames 30");
-        for (int i = 0; i < lefts; i++) Play.Run("hold LeftArrow", "frames 1", "hold", "frames 10");
-        for (int i = 0; i < downs; i++) Play.Run("hold DownArrow", "frames 1", "hold", "frames 10");
-        Play.Run("hold D", "frames 1", "hold", "frames 30", "hold D", "frames 1", "hold", "frames 30", "hold Return", "frames 1", "hold", "frames 30");
-    }
-
     static Transform BanditAhead(GameObject hero, float dx)
     {
         Play.Run("console load p1_cave 0", "frames 120");
@@ -67,14 +58,14 @@ public class CombatTests
     {
         GameObject hero = Play.Boot(p1: false);
         Play.Run("console item 31", "console item 30", "console item 33");
-        EquipTool(1);
+        Play.EquipTool(1);
         Assert.Equal(32, PT2.save_file.tool_hud_ID);
         Assert.Contains("active=False", Play.Run("show GaleFlashlight"));
         Play.Run("hold F", "frames 3", "hold", "frames 10");
         Assert.Contains("active=True", Play.Run("show GaleFlashlight"));
         Play.Run("hold F", "frames 3", "hold", "frames 10");
         Assert.Contains("active=False", Play.Run("show GaleFlashlight"));
-        EquipTool(2);
+        Play.EquipTool(2);
         Assert.Equal(31, PT2.save_file.tool_hud_ID);
         Play.Run("hold F", "frames 2", "hold", "frames 200");
         GameObject mine = PT2.item_gen.gale_mines[0].gameObject;
@@ -84,12 +75,12 @@ public class CombatTests
         Assert.False(mine.activeInHierarchy);
         Assert.Contains("ipeas: BOMB_BLAST vs ", Play.Printed());
         Play.Run("console load p2_lab 0", "frames 90", "console gis put,gale,vec3(110/8.4/0)", "hold RightArrow", "frames 2", "hold", "frames 5");
-        EquipTool(3);
+        Play.EquipTool(3);
         Assert.Equal(30, PT2.save_file.tool_hud_ID);
         Play.Run("hold F", "frames 20", "hold", "frames 20");
         Assert.Equal(33, Hp(PT2.director.name_transform_map["toad"].GetComponent<GreenToadLogic>()));
         Assert.Contains("ipeas: ELECTRIC_JOLT vs ", Play.Printed());
-        EquipTool(3, 1);
+        Play.EquipTool(3, 1);
         Assert.Equal(33, PT2.save_file.tool_hud_ID);
         Play.Run("console gis put,gale,vec3(154/8.4/0)", "hold RightArrow", "frames 2", "hold", "frames 20", "hold F", "frames 2", "hold", "frames 40");
         Assert.True(hero.transform.position.x > 157f, "pulled to the wall: " + hero.transform.position);
@@ -100,7 +91,7 @@ public class CombatTests
     {
         GameObject hero = Play.Boot(p1: true);
         Play.Run("console item 49");
-        EquipTool(1);
+        Play.EquipTool(1);
         Assert.Equal(49, PT2.save_file.tool_hud_ID);
         Play.Run("hold F", "frames 2", "hold", "frames 20");
         GameObject bomb = Play.Find("BoxLogic(Clone)");
@@ -112,7 +103,7 @@ public class CombatTests
         Assert.False(bomb.activeInHierarchy);
         Assert.Contains("ipeas: P1_BOMB vs ", Play.Printed());
         Play.Run("console item 50");
-        EquipTool(2);
+        Play.EquipTool(2);
         Assert.Equal(47, PT2.save_file.tool_hud_ID);
         Play.Run("hold F", "frames 2", "hold", "frames 10");
         Assert.Contains("active=True", Play.Run("show GaleLamp"));
@@ -122,7 +113,7 @@ public class CombatTests
         Play.Run("hold G", "frames 2", "hold", "frames 40", "hold G", "frames 2", "hold", "frames 10");
         Assert.Contains("active=False", Play.Run("show GaleLamp"));
         Component bandit = BanditAhead(hero, 9f).GetComponent<P1WarriorLogic>();
-        EquipTool(3, 1);
+        Play.EquipTool(3, 1);
         Assert.Equal(50, PT2.save_file.tool_hud_ID);
         float x = hero.transform.position.x;
         Play.Printed(true);
@@ -140,7 +131,7 @@ public class CombatTests
         GameObject hero = Play.Boot(p1: true);
         Play.Run("console item 46");
         Transform bandit = BanditAhead(hero, 5f);
-        EquipTool(3);
+        Play.EquipTool(3);
         Assert.Equal(46, PT2.save_file.tool_hud_ID);
         Play.Printed(true);
         Play.Run("hold F", "frames 2", "hold", "frames 40", "hold F", "frames 2", "hold", "frames 10");

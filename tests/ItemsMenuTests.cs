@@ -13,9 +13,7 @@ public class ItemsMenuTests
         Assert.Equal("added 1 Apple to inventory", Play.Run("console item 45"));
         Assert.Equal(45, PT2.save_file.FetchData(MenuLogic.MENU_TYPE.P2_TOOLS_ITEMS, true)[0]);
         Assert.Equal(3, ItemCount(0));
-        // Return opens the grid on the apple, D opens its sub-commands, D picks "Equip", Return closes.
-        Play.Run("hold Return", "frames 1", "hold", "frames 30", "hold D", "frames 1", "hold", "frames 30",
-                 "hold D", "frames 1", "hold", "frames 30", "hold Return", "frames 1", "hold", "frames 30");
+        Play.EquipTool(0);     // the grid opens on the apple
         Assert.Equal(45, PT2.save_file.tool_hud_ID);
         Play.Printed(true);
         Play.Run("hold F", "frames 90", "hold", "frames 30");

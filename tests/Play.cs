@@ -33,5 +33,15 @@ public static class Play
         return s;
     }
 
+    /// <summary>Opens the pause grid, moves LeftArrow n times (into the tools pane) and DownArrow m times,
+    /// equips the thing under the cursor (D opens its sub-commands, D picks "Equip"), closes the grid.</summary>
+    public static void EquipTool(int lefts, int downs = 0)
+    {
+        Run("hold Return", "frames 1", "hold", "frames 30");
+        for (int i = 0; i < lefts; i++) Run("hold LeftArrow", "frames 1", "hold", "frames 10");
+        for (int i = 0; i < downs; i++) Run("hold DownArrow", "frames 1", "hold", "frames 10");
+        Run("hold D", "frames 1", "hold", "frames 30", "hold D", "frames 1", "hold", "frames 30", "hold Return", "frames 1", "hold", "frames 30");
+    }
+
     public static GameObject Find(string name) { return Engine.FindAny(name); }
 }

@@ -50,20 +50,12 @@ public class PuzzleTests
         Assert.True(PT2.gale_interacter.stats.hp < 30);
     }
 
-    // Opens the pause grid, moves LeftArrow n times (into the tools pane), equips the tool under the cursor, closes.
-    static void EquipTool(int lefts)
-    {
-        Play.Run("hold Return", "frames 1", "hold", "frames 30");
-        for (int i = 0; i < lefts; i++) Play.Run("hold LeftArrow", "frames 1", "hold", "frames 10");
-        Play.Run("hold D", "frames 1", "hold", "frames 30", "hold D", "frames 1", "hold", "frames 30", "hold Return", "frames 1", "hold", "frames 30");
-    }
-
     [Fact]
     public void ABombBreaksTheWallAJavelinInAWallHoldsGaleAndTheBranchGivesWay()
     {
         GameObject hero = Play.Boot(p1: true);
         Play.Run("console item 49", "console load p1_puzzle 0", "frames 100");
-        EquipTool(1);
+        Play.EquipTool(1);
         Assert.Equal(49, PT2.save_file.tool_hud_ID);
         Play.Run("console gis put,gale,vec3(68.8/8.3/0)", "hold RightArrow", "frames 2", "hold", "frames 5");
         Play.Run("hold F", "frames 2", "hold", "frames 20", "hold D", "frames 2", "hold", "frames 280");
@@ -71,7 +63,7 @@ public class PuzzleTests
 
         hero = Play.Boot(p1: true);
         Play.Run("console item 48", "console load p1_puzzle 0", "frames 100");
-        EquipTool(1);
+        Play.EquipTool(1);
         Assert.Equal(48, PT2.save_file.tool_hud_ID);
         Play.Run("console gis put,gale,vec3(6/8.3/0)", "hold F", "frames 20", "hold", "frames 60");
         Play.Run("console gis put,gale,vec3(16.8/10/0)", "frames 30");
