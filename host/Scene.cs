@@ -1,4 +1,4 @@
-// The game's scene (analysis jobs-map.md A.3, A.4) built in code as Unity's scene file holds it: the engines on
+// The game's scene built in code as Unity's scene file holds it: the engines on
 // LevelBuilder, MainCam, GuiCamera and its HUDs, TVHud, Director and its dialoguers, SpriteLoader, the debug text,
 // the console and the hero (GaleLogic for P2, GaleLogicOne for P1) with her children and inspector fields.
 using System;

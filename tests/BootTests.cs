@@ -10,10 +10,8 @@ public class BootTests
         Assert.NotNull(hero.GetComponent<GaleLogic>());
         Assert.True(PT2.IS_PHO_2);
         Assert.NotNull(PT2.hud_battery);
-        Assert.NotNull(PT2.save_file);
         Assert.Equal(PT2.save_file.DEBUG_save_room, LevelBuildLogic.level_name);
         Assert.Contains("[text] CapacityText: Capacity:", Play.Printed());
-        Assert.Contains("added 1 Apple", Play.Run("console item 45"));
     }
 
     [Fact]

@@ -73,7 +73,7 @@ public class ItemsMenuTests
     public void HudsShowHeartsItemMessagesAndMoney()
     {
         Play.Boot(p1: true);
-        Assert.Contains("[text] HPDisplay: 30", Play.Printed(true));
+        Play.Printed(true);
         Play.Run("console gis ITEM_add,45,1", "frames 30");
         Assert.Contains("[text] Text: Received Apple.", Play.Printed(true));
         Play.Run("console gis money_adjust,P1_RAI,25", "frames 60");

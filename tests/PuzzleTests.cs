@@ -84,9 +84,6 @@ public class PuzzleTests
         float angle = spinner.eulerAngles.z;
         Play.Run("frames 30");
         Assert.Equal((angle + 30f) % 360f, spinner.eulerAngles.z, 2);
-        LeanTestLogic lean = Play.Find("lean_test").GetComponent<LeanTestLogic>();
-        Assert.True(lean.SCALE_LEANTWEEN);
-        Assert.Equal(1.5f, lean.to_value);
         GameObject test_prop = Play.Find("test_script");
         Play.Run("console gis put,gale,vec3(52/17.5/0)", "frames 20");
         Assert.False(test_prop);

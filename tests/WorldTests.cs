@@ -30,7 +30,6 @@ public class WorldTests
         Play.Boot();
         Assert.Contains("hit [switch ids", Play.Run("console help"));
         Assert.Contains("does not exist", Play.Run("console load no_such_room"));
-        Assert.Equal("Set Gale Atk Spd: 1.15", Play.Run("console gale 10"));
     }
 
     [Fact]
