@@ -32,6 +32,10 @@ namespace UnityEngine
             // the project's D-pad axes (digital: -1/0/1 at once), on the same arrow keys
             axes["dpad_LR"] = (now.Contains(KeyCode.RightArrow) ? 1 : 0) - (now.Contains(KeyCode.LeftArrow) ? 1 : 0);
             axes["dpad_UD"] = (now.Contains(KeyCode.UpArrow) ? 1 : 0) - (now.Contains(KeyCode.DownArrow) ? 1 : 0);
+            // the project's tool stick (the right stick) on the keypad; its up is negative, as a joystick's Y axis
+            // reads and as the tool wheel's slots are laid out (slot 2 on top)
+            Axis("ToolAxisLR", KeyCode.Keypad4, KeyCode.Keypad6);
+            Axis("ToolAxisUD", KeyCode.Keypad8, KeyCode.Keypad2);
         }
         static void Axis(string name, KeyCode negative, KeyCode positive)
         {
