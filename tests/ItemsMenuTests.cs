@@ -13,8 +13,15 @@ public class ItemsMenuTests
         Assert.Equal("added 1 Apple to inventory", Play.Run("console item 45"));
         Assert.Equal(45, PT2.save_file.FetchData(MenuLogic.MENU_TYPE.P2_TOOLS_ITEMS, true)[0]);
         Assert.Equal(3, ItemCount(0));
-        Play.EquipTool(0);     // the grid opens on the apple
+        // the grid opens on the apple: the tool stick's up puts it on the wheel's top slot
+        Play.Run("hold Return", "frames 1", "hold", "frames 30", "hold Keypad8", "frames 30", "hold", "frames 20", "hold Return", "frames 1", "hold", "frames 30");
+        Assert.Equal(0, PT2.save_file.tool_hud_ID);
+        Play.Run("hold Keypad8", "frames 30");
+        Assert.Equal(2f, PT2.thing_wheel.transform.localScale.x);     // the wheel is open
+        Play.Run("hold", "frames 20");
         Assert.Equal(45, PT2.save_file.tool_hud_ID);
+        Play.Run("hold RightArrow", "frames 120", "hold", "frames 20");
+        Assert.Equal(45, PT2.save_file.tool_hud_ID);                  // walking leaves the wheel shut
         Play.Printed(true);
         Play.Run("hold F", "frames 90", "hold", "frames 30");
         Assert.Contains("Time spent eating", Play.Printed());
@@ -47,6 +54,8 @@ public class ItemsMenuTests
         Play.Run("hold D", "frames 1", "hold", "frames 30");
         Assert.Contains("[text] CapacityText: Capacity: 2/24", Play.Printed());
         Assert.NotEqual(45, PT2.save_file.FetchData(MenuLogic.MENU_TYPE.P2_TOOLS_ITEMS, true)[0]);
+        Play.Run("hold RightArrow", "frames 30", "hold", "frames 30");     // a held arrow repeats
+        Assert.Contains("[text] Text: <b><size=13><#000000>Ration", Play.Printed());
         Play.Run("hold Return", "frames 1", "hold", "frames 30");
         Assert.False(PT2.menu.is_active);
         Assert.False(PT2.game_paused);

@@ -76,7 +76,7 @@ public class ThingWheelLogic : MonoBehaviour {
         _active_time -= Time.deltaTime;
 
         // Order of operation is important!
-        bool wheel_is_active = !PT2.director.control.IsControlStickDeadZone(0.75f);
+        bool wheel_is_active = !PT2.director.control.IsControlStickDeadZone(0.75f, false);
 
         if (wheel_is_active) {
             _intent_to_tool_hud_equip = true;

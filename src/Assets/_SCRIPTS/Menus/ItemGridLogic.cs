@@ -481,7 +481,7 @@ public class ItemGridLogic : MonoBehaviour
     }
     public void CheckForEquipRequest()
     {
-        bool intent_to_equip = !PT2.director.control.IsControlStickDeadZone();
+        bool intent_to_equip = !PT2.director.control.IsControlStickDeadZone(0.2f, false);
         PT2.thing_wheel.MoveDiamondFromMenu(intent_to_equip);
         if(intent_to_equip) { _intent_to_wheel_equip = true; }
         else if(_intent_to_wheel_equip == true)

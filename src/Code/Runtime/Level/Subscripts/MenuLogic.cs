@@ -134,7 +134,7 @@ public class MenuLogic : MonoBehaviour
 				item_grid.MoveCursor(DIRECTION.RIGHT);	}
 
 		_capture_user_input_time += Time.unscaledDeltaTime;
-		if (!PT2.director.control.IsControlStickDeadZone(0.5f)
+		if (!PT2.director.control.IsControlStickDeadZone(0.5f, true, true)
 			&& _capture_user_input_time > 0.1f)
 		{	_capture_user_input_time = 0f;
 
