@@ -19,6 +19,10 @@ public class PuzzleTests
         Assert.Equal(PUZZLE_MSG.ACTIVATE, Msg(5));
         Assert.Equal("True", Play.Run("console ql SI_TRUE,102&OC_PRESENT,pz_tripwire"));
         Assert.False(Play.Find("trip_wire").activeInHierarchy);
+
+        // its object code keeps the fired trip wire gone when the room is opened again
+        Play.Run("console load p1_puzzle 0", "frames 100");
+        Assert.False(Play.Find("trip_wire").activeInHierarchy);
     }
 
     [Fact]

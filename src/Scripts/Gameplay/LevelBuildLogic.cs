@@ -35,9 +35,9 @@ public class LevelBuildLogic : MonoBehaviour
     static readonly Dictionary<string, string> GIS_ENEMY_NAMES = new Dictionary<string, string> {
         { "slime", "SlimeLogic" }, { "slime_boss", "SlimeBossLogic" }, { "target", "ShootTargetLogic" },
     };
-    // These read their object code themselves: the builder never skips them for it
-    static readonly HashSet<string> SELF_OC_KINDS = new HashSet<string> {
-        "MassCheckerLogic", "AnimalLifeLogic", "AnimalLifeSmallLogic", "SproutSeedLogic",
+    // These set-ups read their object code themselves: the builder never skips them for it
+    static readonly HashSet<string> SELF_OC_INITS = new HashSet<string> {
+        "InitializeWeightSwitch", "InitializePerro", "InitializePuki",
     };
     const int NUM_PARALLAX_LAYERS = 4;
 
@@ -189,7 +189,7 @@ public class LevelBuildLogic : MonoBehaviour
     {
         string kind = a["kind"];
         string object_code;
-        if (a.TryGetValue("object_code", out object_code) && !SELF_OC_KINDS.Contains(kind)
+        if (a.TryGetValue("object_code", out object_code) && !SELF_OC_INITS.Contains(_Get(a, "init"))
             && !PT2.save_file.OC_ShouldISpawn(object_code, _Get(a, "ql"))) return;
 
         Vector3 position = _TmxPos(a);
