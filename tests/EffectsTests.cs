@@ -56,6 +56,10 @@ public class EffectsTests
         Play.Run("console gis light_change,light1,intensity$3,t$0.5", "frames 40");
         Assert.Equal(3f, lamp.intensity);
 
+        // reopened, the room's pooled lights stand at their places again: light1 doesn't follow Gale as gale_glow does
+        Play.Run("console load tutorial", "frames 120");
+        Assert.Equal(new Vector3(30f, 15f, 0f), Play.Find("light1").transform.position);
+
         Play.Run("console load p2_lab", "frames 90");
         Assert.True(sun.enabled);
         Assert.Equal(0.4f, sun.intensity, 3);

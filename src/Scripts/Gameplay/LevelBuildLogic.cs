@@ -213,6 +213,7 @@ public class LevelBuildLogic : MonoBehaviour
             if (go == null) return;
         }
         Component comp = go.GetComponent(typeof(LevelBuildLogic).Assembly.GetType(kind));
+        if (comp is LightUnitLogic) ((LightUnitLogic)comp).SetFollowTarget(null);   // a pooled light forgets whom it followed
 
         string init = _Get(a, "init");
         if (kind == "TerrainLogic")
