@@ -236,10 +236,10 @@ public class ItemGenerator : MonoBehaviour
             attack_stat = "p1_bomb"; radius = 2f; sfx = 27;
             break;
         case COMPLEX_THING.P1_KOBOLD_BOMB:
-            attack_stat = "p1_kobold_bomb"; radius = 1.25f; sfx = 74;
+            attack_stat = "p1_kobold_bomb"; radius = 1.25f; sfx = 114;
             break;
         case COMPLEX_THING.P1_JAVELIN_EXPLOSION:
-            attack_stat = "p1_javelin_explosion"; radius = 1.5f; sfx = 64;
+            attack_stat = "p1_javelin_explosion"; radius = 1.5f; sfx = 104;
             break;
         default:
             throw new Exception("CreateExplosion doesn't recognize requested enum COMPLEX_THING");
