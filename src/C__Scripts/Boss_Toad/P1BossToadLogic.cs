@@ -158,7 +158,6 @@ public class P1BossToadLogic : MonoBehaviour, IOwnHurtbox, IGaleJumpable, IMessa
         _my_looping_audio.SetUp(
             use_common_sfx: false, common_sfx_id: 0,
             uncommon_sfx_name: "p1_boss_inhale",
-            loop_audio: false,
             max_vol: 1f, pitch_level: 0.3f, pan_level: 1f, max_distance: 50f);
 
         _AdjustHurtboxes(false);
