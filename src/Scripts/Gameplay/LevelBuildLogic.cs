@@ -33,7 +33,7 @@ public class LevelBuildLogic : MonoBehaviour
     };
     // GIS SPAWN_enemy names (or the class name itself)
     static readonly Dictionary<string, string> GIS_ENEMY_NAMES = new Dictionary<string, string> {
-        { "slime", "SlimeLogic" }, { "slime_boss", "SlimeBossLogic" }, { "target", "ShootTargetLogic" },
+        { "target", "ShootTargetLogic" },
     };
     // These set-ups read their object code themselves: the builder never skips them for it
     static readonly HashSet<string> SELF_OC_INITS = new HashSet<string> {
@@ -645,13 +645,6 @@ public class TileMap
             if (layer == "all") { foreach (int l in layers.Keys) Fill(l, start_x, start_y, width, height, 0); }
             else if (layers.ContainsKey(int.Parse(layer))) Fill(int.Parse(layer), start_x, start_y, width, height, 0);
         }
-    }
-
-    public int GetTile(int layer, int x, int y)
-    {
-        int[,] tiles;
-        if (!layers.TryGetValue(layer, out tiles) || x < 0 || x >= _width || y < 0 || y >= MAP_HEIGHT) return 0;
-        return tiles[x, y];
     }
 
     // A chunk draws while it holds a tile; full_rebuild redoes every chunk, otherwise only the changed ones
