@@ -33,11 +33,11 @@ public class LevelBuildLogic : MonoBehaviour
     };
     // GIS SPAWN_enemy names (or the class name itself)
     static readonly Dictionary<string, string> GIS_ENEMY_NAMES = new Dictionary<string, string> {
-        { "slime", "SlimeLogic" }, { "slime_boss", "SlimeBossLogic" }, { "target", "ShootTargetLogic" },
+        { "target", "ShootTargetLogic" },
     };
-    // These read their object code themselves: the builder never skips them for it
-    static readonly HashSet<string> SELF_OC_KINDS = new HashSet<string> {
-        "MassCheckerLogic", "AnimalLifeLogic", "AnimalLifeSmallLogic", "SproutSeedLogic",
+    // These set-ups read their object code themselves: the builder never skips them for it
+    static readonly HashSet<string> SELF_OC_INITS = new HashSet<string> {
+        "InitializeWeightSwitch", "InitializePerro", "InitializePuki",
     };
     const int NUM_PARALLAX_LAYERS = 4;
 
@@ -189,7 +189,7 @@ public class LevelBuildLogic : MonoBehaviour
     {
         string kind = a["kind"];
         string object_code;
-        if (a.TryGetValue("object_code", out object_code) && !SELF_OC_KINDS.Contains(kind)
+        if (a.TryGetValue("object_code", out object_code) && !SELF_OC_INITS.Contains(_Get(a, "init"))
             && !PT2.save_file.OC_ShouldISpawn(object_code, _Get(a, "ql"))) return;
 
         Vector3 position = _TmxPos(a);
@@ -213,6 +213,7 @@ public class LevelBuildLogic : MonoBehaviour
             if (go == null) return;
         }
         Component comp = go.GetComponent(typeof(LevelBuildLogic).Assembly.GetType(kind));
+        if (comp is LightUnitLogic) ((LightUnitLogic)comp).SetFollowTarget(null);   // a pooled light forgets whom it followed
 
         string init = _Get(a, "init");
         if (kind == "TerrainLogic")
@@ -644,13 +645,6 @@ public class TileMap
             if (layer == "all") { foreach (int l in layers.Keys) Fill(l, start_x, start_y, width, height, 0); }
             else if (layers.ContainsKey(int.Parse(layer))) Fill(int.Parse(layer), start_x, start_y, width, height, 0);
         }
-    }
-
-    public int GetTile(int layer, int x, int y)
-    {
-        int[,] tiles;
-        if (!layers.TryGetValue(layer, out tiles) || x < 0 || x >= _width || y < 0 || y >= MAP_HEIGHT) return 0;
-        return tiles[x, y];
     }
 
     // A chunk draws while it holds a tile; full_rebuild redoes every chunk, otherwise only the changed ones
