@@ -132,7 +132,10 @@ public class EnemyTests
         Assert.Equal("False", Play.Run("console ql SI_TRUE,103"));
         Play.Run("console gis put,gale,name(boss_toad)+vec3(-10/0/0)", "frames 30");
         Assert.Equal("True", Play.Run("console ql SI_TRUE,103"));
-        Play.Run("frames 500"); // the wake-up roar lasts 250 fixed steps, then it crouches 1 s and leaps onto Gale
+        Play.Run("hold RightArrow", "frames 120");
+        Assert.True(PT2.gale_interacter.transform.position.x < toad.position.x - 2f); // the toad is a wall to her
+        Play.Run("hold LeftArrow", "frames 90", "hold");
+        Play.Run("frames 320"); // the wake-up roar lasts 250 fixed steps, then it crouches 1 s and leaps onto Gale
         Assert.True(toad.position.x < 57f);
         Assert.True(Hp < 30);
     }

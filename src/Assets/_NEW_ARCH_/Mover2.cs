@@ -205,7 +205,7 @@ public class Mover2 : MonoBehaviour {
 
     // hits the mover does not collide with: triggers, things it overlaps (but ground), one-way platforms
     // but from above (or as a slope met by the bottom ray) and while dropping through them, and for Gale
-    // enemies that can't be jumped on
+    // enemies that can't be jumped on, unless tagged as walls (GL.tag_enemy_wall)
     bool _PassThrough(RaycastHit2D hit, Vector2 direction, bool bottom_ray) {
         Collider2D col = hit.collider;
         int layer = col.gameObject.layer;
@@ -224,7 +224,7 @@ public class Mover2 : MonoBehaviour {
             }
             return direction.y > 0;
         }
-        if (layer == GL.num_layer_ENEMY && _is_friendly) {
+        if (layer == GL.num_layer_ENEMY && _is_friendly && col.tag != GL.tag_enemy_wall) {
             return direction.y >= 0 || _FindJumpable(col) == null;
         }
         return false;
