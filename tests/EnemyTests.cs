@@ -158,11 +158,15 @@ public class EnemyTests
     }
 
     [Fact]
-    public void PeaceKeeperWakesWhenGaleComesNearAndFollowsHer()
+    public void PeaceKeeperWakesFollowsAndWarnsGaleAndItsAngryTornadoHurtsHer()
     {
         Transform keeper = Near(false, "p2_boss", "peacekeeper", -4f);
         Play.Run("frames 330");
         Assert.True(keeper.position.x < 39.5f);
+        for (int i = 0; i < 5; i++) Play.Run("hold D", "frames 1", "hold", "frames 90");
+        Assert.Contains("[text] DialogueText: COMMENCING REMOVAL.", Play.Printed());
+        Play.Run("console gis send_message,peacekeeper,1", "frames 400"); // angry: it walks at Gale and spins its tornado
+        Assert.True(Hp < 100);
     }
 
     [Fact]
