@@ -1,3 +1,4 @@
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -147,6 +148,7 @@ public class EnemyTests
         Play.Run("frames 400");
         Assert.True(Hp < 30);
         Assert.True(slime.position.x < 31f);
+        Assert.Equal(150, (int)typeof(SlimeBossLogic).GetField("hp", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(slime.GetComponent<SlimeBossLogic>())); // its own spikes spare it
     }
 
     [Fact]

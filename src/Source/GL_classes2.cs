@@ -384,7 +384,7 @@ public class GaleMineLogic : MonoBehaviour, IOwnHurtbox
         PT2.p_g.GenerateCustomParticles(ParticleGenerator.C_PART.POW_RAYS, _transform.position, 1, Vector2.zero, DIRECTION.RIGHT);
 
         _transform.parent = null;
-        PT2.item_gen.BorrowHitbox(0.1f, false, _transform.position, new Vector2(1.5f, 1.5f), DB.AT_map["gale_mine"], _transform);
+        PT2.item_gen.BorrowHitbox(0.1f, false, _transform.position, new Vector2(1.5f, 1.5f), DB.AT_map["gale_mine"], _transform, Hitbox.TEAM_ORIENTATION.NEUTRAL);
 
         GL.C_DisownStickies(_transform);
         gameObject.Recycle();

@@ -111,7 +111,7 @@ public class ItemGenerator : MonoBehaviour
     /* == Borrowed hitboxes == */
 
     // box_X: how long the hitbox lasts; is_true: box collider of 'size' (else a circle of radius size.x)
-    public void BorrowHitbox(float box_X, bool is_true, Vector3 centroid, Vector2 size, Hitbox.AttackStat attack_stats, Transform owner = null, Hitbox.TEAM_ORIENTATION owner_team = Hitbox.TEAM_ORIENTATION.NEUTRAL, float angle = 0f)
+    public void BorrowHitbox(float box_X, bool is_true, Vector3 centroid, Vector2 size, Hitbox.AttackStat attack_stats, Transform owner = null, Hitbox.TEAM_ORIENTATION owner_team = Hitbox.TEAM_ORIENTATION.ENEMY, float angle = 0f)
     {
         Hitbox hitbox = ObjectPoolExtensions.Spawn(hitbox_prefab, centroid);
         hitbox.SetBorrowedHitboxProperties(box_X, is_true, size, attack_stats, owner, owner_team, angle);

@@ -75,7 +75,7 @@ public class SnapTrapLogic : MonoBehaviour, IOwnHurtbox
                     PT2.save_file.OC_WriteAndDoGisCmd(_object_code, _activated_GIS, _transform.position);
                     _performed_attack = true;
                     _cc.enabled = false;
-                    PT2.item_gen.BorrowHitbox(0.1f, false, _transform.position, new Vector2(0.6f, 0.6f), DB.AT_map["snap_trap_chomp"]);
+                    PT2.item_gen.BorrowHitbox(0.1f, false, _transform.position, new Vector2(0.6f, 0.6f), DB.AT_map["snap_trap_chomp"], null, Hitbox.TEAM_ORIENTATION.NEUTRAL);
                     _sprite.sprite = PT2.sprite_lib.trap_object_frames[1];
 
                     PT2.sound_g.PlayUncommonSfx("snap_trap_close", _transform.position, 1f, 0.7f, GL.M_RandomPitch(1));
