@@ -1,3 +1,4 @@
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -132,7 +133,10 @@ public class EnemyTests
         Assert.Equal("False", Play.Run("console ql SI_TRUE,103"));
         Play.Run("console gis put,gale,name(boss_toad)+vec3(-10/0/0)", "frames 30");
         Assert.Equal("True", Play.Run("console ql SI_TRUE,103"));
-        Play.Run("frames 500"); // the wake-up roar lasts 250 fixed steps, then it crouches 1 s and leaps onto Gale
+        Play.Run("hold RightArrow", "frames 120");
+        Assert.True(PT2.gale_interacter.transform.position.x < toad.position.x - 2f); // the toad is a wall to her
+        Play.Run("hold LeftArrow", "frames 90", "hold");
+        Play.Run("frames 320"); // the wake-up roar lasts 250 fixed steps, then it crouches 1 s and leaps onto Gale
         Assert.True(toad.position.x < 57f);
         Assert.True(Hp < 30);
     }
@@ -144,6 +148,7 @@ public class EnemyTests
         Play.Run("frames 400");
         Assert.True(Hp < 30);
         Assert.True(slime.position.x < 31f);
+        Assert.Equal(150, (int)typeof(SlimeBossLogic).GetField("hp", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(slime.GetComponent<SlimeBossLogic>())); // its own spikes spare it
     }
 
     [Fact]
@@ -155,11 +160,15 @@ public class EnemyTests
     }
 
     [Fact]
-    public void PeaceKeeperWakesWhenGaleComesNearAndFollowsHer()
+    public void PeaceKeeperWakesFollowsAndWarnsGaleAndItsAngryTornadoHurtsHer()
     {
         Transform keeper = Near(false, "p2_boss", "peacekeeper", -4f);
         Play.Run("frames 330");
         Assert.True(keeper.position.x < 39.5f);
+        for (int i = 0; i < 5; i++) Play.Run("hold D", "frames 1", "hold", "frames 90");
+        Assert.Contains("[text] DialogueText: COMMENCING REMOVAL.", Play.Printed());
+        Play.Run("console gis send_message,peacekeeper,1", "frames 400"); // angry: it walks at Gale and spins its tornado
+        Assert.True(Hp < 100);
     }
 
     [Fact]
