@@ -16,7 +16,7 @@ public class EnemyTests
     static int Hp { get { return PT2.gale_interacter.stats.hp; } }
 
     [Fact]
-    public void CaveSlugHurtsGaleTheBeeFliesItsRouteAndTheBatDives()
+    public void CaveSlugHurtsGaleTheBatDivesAtHerAndTheBeeOnItsRouteStingsHer()
     {
         Transform slug = Near(true, "p1_cave", "slug", -2f);
         Transform bee = PT2.director.name_transform_map["bee"], bat = PT2.director.name_transform_map["cave_bat"];
@@ -25,8 +25,10 @@ public class EnemyTests
         Assert.True(Hp < 30);
         Assert.NotEqual(slug_x, slug.position.x);
         Assert.True(bee.position.x > bee_x + 1f);
-        Play.Run("console gis put,gale,vec3(28/17/0)", "frames 140");
-        Assert.True(bat.position.y < 16f);
+        int hp = Hp;
+        Play.Run("console gis put,gale,tmx(22/118)", "hold RightArrow", "frames 240");   // she walks under the bat into the bee's route
+        Assert.True(bat.position.y < 11f);
+        Assert.True(Hp < hp);
     }
 
     [Fact]
@@ -84,22 +86,25 @@ public class EnemyTests
         Play.Run("frames 150");
         Assert.True(Hp < 30);
         Assert.True(whelp.position.x < 187f);
+        Play.Run("frames 100");
+        Assert.Equal(5, whelp.GetComponentInChildren<Animator>().GetInteger(GL.anim));  // on its AI zone, it burrows
     }
 
     [Fact]
-    public void WebSpiderDropsOnItsThreadToGaleBelow()
+    public void WebSpiderDropsOnItsThreadOntoGaleWalkingBelow()
     {
-        Transform spider = Near(true, "p1_cave", "web_spider", 0f);
-        Play.Run("console gis put,gale,vec3(76/17/0)", "frames 40");
-        Assert.True(spider.position.y < 19f);
+        Transform spider = Near(true, "p1_cave", "web_spider", -3f);
+        Play.Run("hold RightArrow", "frames 30", "hold", "frames 60");
+        Assert.True(spider.position.y < 9f);
+        Assert.True(Hp < 30);
     }
 
     [Fact]
-    public void FlyerMineSinksTowardGaleAndExplodes()
+    public void FlyerMineSeesGaleWalkingUpSinksTowardHerAndExplodes()
     {
-        Transform mine = Near(true, "p1_cave", "flyer_mine", 0f);
-        Play.Run("console gis put,gale,vec3(92/12/0)", "frames 200");
-        Assert.True(mine.position.y < 12f);
+        Transform mine = Near(true, "p1_cave", "flyer_mine", -8f);
+        Play.Run("hold RightArrow", "frames 30", "hold", "frames 180");
+        Assert.True(mine.position.y < 10f);
         Assert.False(mine.gameObject.activeInHierarchy);
         Assert.True(Hp < 30);
     }
