@@ -34,6 +34,25 @@ public class MovementTests
         Assert.True(p.x > x + 3.5f && p.y > start.y + 1.5f, p + " " + x); // sprinted up the slope
     }
 
+    [Theory]
+    [InlineData(true, "p1_puzzle", 96f)]
+    [InlineData(false, "p2_lab", 86f)]
+    public void GaleWadesThroughTheShallowPoolAndSlipsOffTheSteepSlope(bool p1, string room, float x)
+    {
+        GameObject hero = Play.Boot(p1);
+        Play.Run("console load " + room + " 0", "frames 120", "console gis put,gale,vec3(" + x + "/8.5/0)", "frames 10");
+        float floor = hero.transform.position.y;
+        Vector3 p = After(hero, "RightArrow", 50);
+        Assert.InRange(p.x, x + 2f, x + 6f);            // in the pool (x+2 to x+6), walking on its floor
+        Assert.Equal(floor, p.y, 3);
+        After(hero, "RightArrow S", 14);
+        p = After(hero, "", 30);
+        Assert.True(p.y > floor + 1f, "landed on the slope: " + p);
+        Assert.Contains("EXITED WATER!!", Play.Printed());
+        Vector3 q = After(hero, "", 60);
+        Assert.True(q.x < p.x && Mathf.Abs(q.y - floor) < 0.01f, "slipped down: " + q);
+    }
+
     [Fact]
     public void GaleClimbsTheLadderAndJumpsOffOntoThePlatform()
     {
