@@ -70,6 +70,21 @@ public class ItemsMenuTests
     }
 
     [Fact]
+    public void AmandasLineWalksHerToThePondWithTheCameraAndTurnsHerBack()
+    {
+        Play.Boot(p1: true);
+        Play.Run("console load p1_village 0", "frames 120", "console gis put,gale,tmx(36.6/118)", "frames 30", "hold D", "frames 1", "hold", "frames 120");
+        Assert.Contains("[text] DialogueText: Come, I'll show you the pond!", Play.Printed());
+        Transform amanda = PT2.director.name_transform_map["amanda"];
+        Play.Run("hold D", "frames 1", "hold", "frames 100");
+        Assert.Equal(33f, amanda.position.x);                               // MOVE_NPC walked her to the pond
+        Assert.Equal(33f, PT2.camera_control._transform.position.x, 1);     // MOVE_CAMERA,npc= : the camera follows her
+        Assert.True(amanda.localScale.x < 0f);
+        Play.Run("frames 40");
+        Assert.True(amanda.localScale.x > 0f);                              // FLIP_NPC turned her back to Gale
+    }
+
+    [Fact]
     public void HudsShowHeartsItemMessagesAndMoney()
     {
         Play.Boot(p1: true);
