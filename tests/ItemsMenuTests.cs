@@ -123,5 +123,12 @@ public class ItemsMenuTests
         Assert.InRange(leo.position.x, 37.9f, 38.1f);
         Assert.True(leo.localScale.x < 0f);                         // turned back to the left
         Assert.Equal(before[0], PT2.director.name_transform_map["amanda"].position);
+
+        // baine tosses food; picking it up runs the room's GIS pack 1: his "food stolen" line
+        Play.Run("console gis send_message,baine,request_food", "frames 250");
+        Vector3 food = PT2.item_gen.loot_prefab.GetSpawned().Single().transform.position;
+        Play.Printed(true);
+        Play.Run("console gis put,gale,vec3(" + food.x + "/" + (food.y + 0.3f) + "/0)", "frames 10");
+        Assert.Matches("He stole the food!|That greedy lizard ate it!|No, that was for you!", Play.Printed());
     }
 }
