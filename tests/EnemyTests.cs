@@ -139,6 +139,8 @@ public class EnemyTests
         Play.Run("frames 320"); // the wake-up roar lasts 250 fixed steps, then it crouches 1 s and leaps onto Gale
         Assert.True(toad.position.x < 57f);
         Assert.True(Hp < 30);
+        Bounds fight = PT2.camera_control.camera_configs[1];        // the fight's camera stays in config 1
+        Assert.InRange(Play.Find("MainCam").transform.position.y, fight.min.y + 11.8f, fight.max.y - 11.8f);
     }
 
     [Fact]
