@@ -89,7 +89,7 @@ public class PuzzleTests
         Play.Run("frames 30");
         Assert.Equal((angle + 30f) % 360f, spinner.eulerAngles.z, 2);
         GameObject test_prop = Play.Find("test_script");
-        Play.Run("console gis put,gale,vec3(52/17.5/0)", "frames 20");
+        Play.Run("console gis put,gale,vec3(50/4.5/0)", "hold RightArrow", "frames 30");
         Assert.False(test_prop);
         Assert.Contains("I've collided!test_script", Play.Printed());
     }
