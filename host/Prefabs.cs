@@ -1,6 +1,7 @@
 // The game's prefabs, built in code as its prefab assets would hold them, registered as "Prefabs/<ClassName>".
 using UnityEngine;
 using TEAM = Hitbox.TEAM_ORIENTATION;
+using MAT = Hurtbox.HURTBOX_MATERIAL;
 
 public static class Prefabs
 {
@@ -90,13 +91,14 @@ public static class Prefabs
         return sr;
     }
 
-    static Hurtbox Hurt(GameObject root, TEAM team, float w = 1f, float h = 1f, string name = "Hurtbox", bool circle = false, float x = 0f, float y = 0f)
+    static Hurtbox Hurt(GameObject root, TEAM team, float w = 1f, float h = 1f, string name = "Hurtbox", bool circle = false, float x = 0f, float y = 0f, MAT mat = MAT.NONE)
     {
         GameObject g = Make(name, root, "Hurtbox", null, x, y);
         if (circle) Circle(g, w / 2f, true); else Box(g, w, h, true);
         Hurtbox hb = g.AddComponent<Hurtbox>();
         hb.logic_holder = root.transform;
         hb.team_orientation = team;
+        hb.hurtbox_material = mat;
         hb.poise = 1f; // the prefabs' knock-back divisor (0 would make NaN knock-backs)
         return hb;
     }
@@ -122,10 +124,10 @@ public static class Prefabs
     }
 
     // An enemy with its graphic, one hurtbox and (if asked) one hitbox.
-    static T Enemy<T>(float w, float h, bool mover, bool events, bool hitbox, TEAM team = TEAM.ENEMY, string layer = "Enemy") where T : MonoBehaviour
+    static T Enemy<T>(float w, float h, bool mover, bool events, bool hitbox, TEAM team = TEAM.ENEMY, string layer = "Enemy", MAT mat = MAT.NONE) where T : MonoBehaviour
     {
         GameObject go = Actor<T>(layer, w, h, mover, events);
-        Hurt(go, team, w > 0f ? w : 1f, h > 0f ? h : 1f);
+        Hurt(go, team, w > 0f ? w : 1f, h > 0f ? h : 1f, mat: mat);
         if (hitbox) Hit(go, team, w > 0f ? w : 1f, h > 0f ? h : 1f);
         return Finish<T>(go);
     }
@@ -314,8 +316,8 @@ public static class Prefabs
         Finish<NpcLogic>(go);
 
         Enemy<P1CohortLogic>(1f, 1.5f, true, true, false, TEAM.FRIENDLY);
-        Enemy<AnimalLifeLogic>(1.5f, 1f, true, false, true, TEAM.NEUTRAL);
-        Enemy<AnimalLifeSmallLogic>(0.5f, 0.5f, true, true, false, TEAM.NEUTRAL);
+        Enemy<AnimalLifeLogic>(1.5f, 1f, true, false, true, TEAM.NEUTRAL, mat: MAT.HIDE);
+        Enemy<AnimalLifeSmallLogic>(0.5f, 0.5f, true, true, false, TEAM.NEUTRAL, mat: MAT.HIDE);
     }
 
     // ---------------- enemies ----------------
@@ -327,7 +329,7 @@ public static class Prefabs
         GameObject go = Actor<SpiderLogic>("Enemy", 0f, 0f, false, true);
         Circle(go, 0.5f);
         Body(go, true, 0f);
-        Hurt(go, TEAM.ENEMY);
+        Hurt(go, TEAM.ENEMY, mat: MAT.HIDE);
         Finish<SpiderLogic>(go);
 
         go = Root<JointCritterLogic>("Enemy");
@@ -339,35 +341,35 @@ public static class Prefabs
         Sprite(go, "StringGraphic", -1);
         Finish<JointCritterLogic>(go);
 
-        Enemy<FlySentryLogic>(1f, 1f, true, true, false);
-        Enemy<KeeperGunnerLogic>(1f, 1.5f, true, true, true);
+        Enemy<FlySentryLogic>(1f, 1f, true, true, false, mat: MAT.METALLIC);
+        Enemy<KeeperGunnerLogic>(1f, 1.5f, true, true, true, mat: MAT.HIDE);
 
         go = Actor<SecurityCamLogic>("Enemy", 1f, 1f, false, false, false);
         Make("LightningPoint", go, null, null, 0f, -0.5f);
-        Hurt(go, TEAM.ENEMY);
+        Hurt(go, TEAM.ENEMY, mat: MAT.METALLIC);
         Finish<SecurityCamLogic>(go);
 
         go = Root<SnapTrapLogic>("Hurtbox");
         Circle(go, 0.3f, true);
         Graphic(go, false, "Graphic", false);
         Hurtbox self = go.AddComponent<Hurtbox>();
-        self.logic_holder = go.transform; self.team_orientation = TEAM.NEUTRAL; self.poise = 1f;
+        self.logic_holder = go.transform; self.team_orientation = TEAM.NEUTRAL; self.poise = 1f; self.hurtbox_material = MAT.METALLIC;
         Finish<SnapTrapLogic>(go);
 
         Enemy<MineLogic>(1f, 1f, true, true, false);
         Enemy<P1WarriorLogic>(1f, 1.5f, true, true, true);
-        Enemy<GreenToadLogic>(1f, 1f, true, true, true);
-        Enemy<SlimeLogic>(1f, 0.75f, true, true, true);
+        Enemy<GreenToadLogic>(1f, 1f, true, true, true, mat: MAT.HIDE);
+        Enemy<SlimeLogic>(1f, 0.75f, true, true, true, mat: MAT.WEAK_HIDE);
         Enemy<BurrowingMonsterLogic>(1f, 1f, true, true, true);
         Enemy<CreepLogic>(0f, 0f, false, false, true);
 
         go = Actor<RockMimicLogic>("Enemy", 2f, 2f, true, false);
-        Hurt(go, TEAM.ENEMY, 2f, 2f);
+        Hurt(go, TEAM.ENEMY, 2f, 2f, mat: MAT.ROCK);
         Hitbox body = Hit(go, TEAM.ENEMY, 2f, 2f, "BodyHitbox");
         Finish<RockMimicLogic>(go)._body_hitbox = body;
 
         go = Actor<TrapShooterLogic>("Ground", 1f, 1f, false, false);
-        Hurt(go, TEAM.NEUTRAL, 1.1f, 1.1f);
+        Hurt(go, TEAM.NEUTRAL, 1.1f, 1.1f, mat: MAT.ROCK);
         Finish<TrapShooterLogic>(go);
     }
 
@@ -393,14 +395,14 @@ public static class Prefabs
         go = Actor<P1BossDrakeLogic>("Enemy", 3f, 2f, true, true);
         Hit(go, TEAM.ENEMY, 2f, 2f, "HitboxCirc", true);
         Hit(go, TEAM.ENEMY, 2f, 1f, "HitboxTail", false, -2f, -0.5f);
-        Hurt(go, TEAM.ENEMY, 2f, 2f, "HurtboxFront", false, 1f, 0f);
-        Hurt(go, TEAM.ENEMY, 2f, 2f, "HurtboxBack", false, -1f, 0f);
+        Hurt(go, TEAM.ENEMY, 2f, 2f, "HurtboxFront", false, 1f, 0f, MAT.TOUGH_HIDE);
+        Hurt(go, TEAM.ENEMY, 2f, 2f, "HurtboxBack", false, -1f, 0f, MAT.TOUGH_HIDE);
         Hurt(go, TEAM.ENEMY, 2f, 2f, "HurtboxCirc", true);
         Finish<P1BossDrakeLogic>(go);
 
-        Enemy<SlimeBossLogic>(3f, 2f, true, true, true);
-        Enemy<P1BossKoboldLogic>(1f, 1.5f, true, true, true);
-        Enemy<PeaceKeeperLogic>(3f, 3f, true, true, true);
+        Enemy<SlimeBossLogic>(3f, 2f, true, true, true, mat: MAT.WEAK_HIDE);
+        Enemy<P1BossKoboldLogic>(1f, 1.5f, true, true, true, mat: MAT.HIDE);
+        Enemy<PeaceKeeperLogic>(3f, 3f, true, true, true, mat: MAT.METALLIC);
     }
 
     // ---------------- run-time spawns ----------------
@@ -420,7 +422,7 @@ public static class Prefabs
         Box(go, 1f, 0.5f);
         Graphic(go, true);
         Hit(go, TEAM.ENEMY, 1f, 0.5f);
-        Hurt(go, TEAM.ENEMY, 1f, 0.5f);
+        Hurt(go, TEAM.ENEMY, 1f, 0.5f, mat: MAT.METALLIC);
         Finish<SmartProjectileLogic>(go);
 
         go = Make("Hitbox", null, "Hitbox");
@@ -436,7 +438,7 @@ public static class Prefabs
         Body(go);
         SpriteRenderer sprite = Sprite(go, "Graphic", 1);
         SpriteRenderer highlight = Sprite(go, "Highlight", 0);
-        Hurt(go, TEAM.NEUTRAL, 0.5f, 0.5f);
+        Hurt(go, TEAM.NEUTRAL, 0.5f, 0.5f, mat: MAT.TOUGH_HIDE); // the FRUIT hurt profile keeps it (a key's sets NONE)
         LootLogic loot = Finish<LootLogic>(go);
         loot._sprite = sprite; loot._highlight = highlight; loot._transform = go.transform;
 
@@ -450,7 +452,7 @@ public static class Prefabs
         Circle(go, 0.12f);
         Body(go);
         Graphic(go, false, "Graphic", false);
-        Hurt(go, TEAM.NEUTRAL, 0.4f, 0.4f);
+        Hurt(go, TEAM.NEUTRAL, 0.4f, 0.4f, mat: MAT.METALLIC);
         Finish<GaleMineLogic>(go);
 
         go = Root<EnemyHealthHudLogic>();

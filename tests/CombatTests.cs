@@ -23,9 +23,11 @@ public class CombatTests
         Component toad = PT2.director.name_transform_map["toad"].GetComponent<GreenToadLogic>();
         Play.Printed(true);
         int[] hp = new int[3];
-        for (int i = 0; i < 3; i++) { Play.Run("hold D", "frames 2", "hold", "frames 12"); hp[i] = Hp(toad); }
+        float t = Time.time;
+        for (int i = 0; i < 3; i++) { Play.Run("hold D", "frames 2", "hold", "frames 14"); hp[i] = Hp(toad); }
         Assert.Equal(new[] { 30, 20, 5 }, hp);
-        Assert.Contains("ipeas: GALE_METAL_WPN vs ", Play.Printed());
+        Assert.Contains("ipeas: GALE_METAL_WPN vs HIDE", Play.Printed());  // the toad's prefab material
+        Assert.True(Time.time - t < 0.75f, "no hit-stop: " + (Time.time - t)); // 48 frames are 0.8 s, less each hit's pause
     }
 
     [Fact]
