@@ -342,7 +342,7 @@ public static class Prefabs
         Finish<JointCritterLogic>(go);
 
         Enemy<FlySentryLogic>(1f, 1f, true, true, false, mat: MAT.METALLIC);
-        Enemy<KeeperGunnerLogic>(1f, 1.5f, true, true, true, mat: MAT.HIDE);
+        Make("Eye", Enemy<KeeperGunnerLogic>(1f, 1.5f, true, true, true, mat: MAT.HIDE).gameObject, null, null, 0.25f, 1.15f); // its 4th child (KeeperGunnerLogic.cs:536)
 
         go = Actor<SecurityCamLogic>("Enemy", 1f, 1f, false, false, false);
         Make("LightningPoint", go, null, null, 0f, -0.5f);

@@ -39,13 +39,15 @@ public class EnemyTests
     }
 
     [Fact]
-    public void KeeperGunnerPatrols()
+    public void KeeperGunnerPatrolsAndFallsToGalesCombo()
     {
         Transform gunner = Near(false, "p2_lab", "gunner", -3f);
         float x = gunner.position.x;
         Play.Run("frames 60");
         Assert.True(gunner.position.x > x + 2f);
         Assert.Equal(1f, gunner.localScale.x);
+        for (int i = 0; i < 5; i++) Play.Run("console gis put,gale,name(gunner)+vec3(-0.3/0/0)", "hold D", "frames 2", "hold", "frames 14");
+        Assert.False(gunner.gameObject.activeSelf);   // two combos (35 + 10) take its 40 hp, and its death runs to the end
     }
 
     [Fact]
