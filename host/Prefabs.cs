@@ -324,9 +324,11 @@ public static class Prefabs
 
     static void Enemies()
     {
-        Hit(Enemy<VarmintLogic>(0f, 0f, false, true, false).gameObject, TEAM.ENEMY, circle: true);
+        GameObject go = Enemy<VarmintLogic>(0f, 0f, false, true, false).gameObject;
+        Box(go, 1f, 1f, true); // on the Enemy layer, where GL.E_AlertNearbyAllies finds it
+        Hit(go, TEAM.ENEMY, circle: true);
 
-        GameObject go = Actor<SpiderLogic>("Enemy", 0f, 0f, false, true);
+        go = Actor<SpiderLogic>("Enemy", 0f, 0f, false, true);
         Circle(go, 0.5f);
         Body(go, true, 0f);
         Hurt(go, TEAM.ENEMY, mat: MAT.HIDE);

@@ -25,6 +25,10 @@ public class EnemyTests
         Assert.True(Hp < 30);
         Assert.NotEqual(slug_x, slug.position.x);
         Assert.True(bee.position.x > bee_x + 1f);
+        float bee_y = bee.position.y;   // a second bee dies below the first: the first is angered and charges Gale
+        Play.Run("console gis SPAWN_enemy,VarmintLogic,tmx(45/118.5),init$InitializeBee,movement_instructions$tmx(45/118.5)", "frames 10");
+        Play.Run("console gis HIT,tmx(45/118.5),p1_slug,orientation$FRIENDLY", "frames 90");
+        Assert.True(bee.position.y < bee_y - 1f, "bee at " + bee.position);
         Play.Run("console gis put,gale,vec3(28/17/0)", "frames 140");
         Assert.True(bat.position.y < 16f);
     }
