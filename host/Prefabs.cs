@@ -370,7 +370,7 @@ public static class Prefabs
         Hitbox body = Hit(go, TEAM.ENEMY, 2f, 2f, "BodyHitbox");
         Finish<RockMimicLogic>(go)._body_hitbox = body;
 
-        go = Actor<TrapShooterLogic>("Ground", 1f, 1f, false, false);
+        go = Actor<TrapShooterLogic>(null, 1f, 1f, false, false);
         Hurt(go, TEAM.NEUTRAL, 1.1f, 1.1f, mat: MAT.ROCK);
         Finish<TrapShooterLogic>(go);
     }

@@ -185,6 +185,10 @@ public class EnemyTests
         Near(true, "p1_puzzle", "snake_statue", -10f);
         Play.Run("frames 60");
         Assert.True(Hp < 30);
+        Play.Run("frames 180", "console gis put,gale,name(arrow_plate)+vec3(-1.5/0/0)");
+        int hp = Hp;
+        Play.Run("console gis puzzle,id$3,msg$ON", "frames 10");
+        Assert.Equal(hp - 4, Hp);   // the plate's arrow (4) leaves the plate and hits Gale before the statue's darts (3)
     }
 
     [Fact]
