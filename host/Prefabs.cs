@@ -315,7 +315,7 @@ public static class Prefabs
         go.GetComponent<BoxCollider2D>().isTrigger = true;
         Finish<NpcLogic>(go);
 
-        Enemy<P1CohortLogic>(1f, 1.5f, true, true, false, TEAM.FRIENDLY);
+        Enemy<P1CohortLogic>(1f, 1.5f, true, true, false, TEAM.NEUTRAL);
         Enemy<AnimalLifeLogic>(1.5f, 1f, true, false, true, TEAM.NEUTRAL, mat: MAT.HIDE);
         Enemy<AnimalLifeSmallLogic>(0.5f, 0.5f, true, true, false, TEAM.NEUTRAL, mat: MAT.HIDE);
     }

@@ -31,6 +31,16 @@ public class CombatTests
     }
 
     [Fact]
+    public void GalesHitReachesBaineWhoProtests()
+    {
+        Play.Boot(p1: true);
+        Play.Run("console load p1_village 0", "frames 120", "console gis put,gale,name(baine)+vec3(-1/0/0)", "hold RightArrow", "frames 1", "hold", "frames 20");
+        Play.Printed(true);
+        Play.Run("hold D", "frames 2", "hold", "frames 40");
+        Assert.Matches("DialogueText: (Ow! Watch it!|Hey, I'm on your side!|Ouch! Not me!)", Play.Printed());
+    }
+
+    [Fact]
     public void ABanditStrikesGaleAndTheHeartsHudCountsDown()
     {
         GameObject hero = Play.Boot(p1: true);
