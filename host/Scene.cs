@@ -275,6 +275,7 @@ public static class Scene
 
         GameObject interacter = Obj("Interacter", hero.transform, typeof(BoxCollider2D), typeof(GaleInteracter));
         interacter.layer = GL.num_layer_INTERACTER;
+        interacter.tag = GL.tag_player;
         Box(interacter, w, h, 0f, 0f, true);
         Sr("Sign", interacter.transform, 0f, h);
 

@@ -58,7 +58,7 @@ public class ItemsMenuTests
     {
         Play.Boot();
         Play.Run("hold RightArrow", "frames 56", "hold", "frames 30");
-        Play.Run("hold D", "frames 1", "hold", "frames 60", "hold D", "frames 1", "hold", "frames 60");
+        Play.Run("hold D", "frames 1", "hold", "frames 60");
         Assert.True(PT2.director.is_directing);
         Assert.Contains("[text] DialogueText: Welcome! Mind the pits.", Play.Printed(true));
         Play.Run("hold D", "frames 1", "hold", "frames 60");

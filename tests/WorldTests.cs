@@ -45,6 +45,17 @@ public class WorldTests
     }
 
     [Fact]
+    public void WalkingUpToAnNpcShowsTheTalkPrompt()
+    {
+        Play.Boot();
+        Play.Run("console load p2_garden 0", "frames 120", "console gis put,gale,name(atai)+vec3(-3/0/0)", "frames 30");
+        SpriteRenderer sign = Play.Find("Sign").GetComponent<SpriteRenderer>();
+        Assert.False(sign.enabled);
+        Play.Run("hold RightArrow", "frames 40");
+        Assert.True(sign.enabled);
+    }
+
+    [Fact]
     public void ConsoleLoadAndUpAtADoorOpenTheirRooms()
     {
         Play.Boot();
