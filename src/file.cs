@@ -5933,7 +5933,7 @@ public class GaleLogic : MonoBehaviour, IOwnHurtbox, IOwnHitbox, IScriptActionMo
     {
         DebugTexter.Inform("Got struck: " + this._last_time_struck_4 + " / "+ this._last_time_struck_3 + " / " + this._last_time_struck_2 + " / " + this._last_time_struck_1, "ffffff");
 
-        if(this._last_time_struck_4 > 0F && this._last_time_struck_1 - this._last_time_struck_4 < 2F)
+        if(this._last_time_struck_4 > 0F && Time.time - this._last_time_struck_4 < 2F)
         {
             return true;
         }

@@ -31,6 +31,17 @@ public class CombatTests
     }
 
     [Fact]
+    public void P2GaleShrugsOffAFifthQuickHitButIsHurtAgainThreeSecondsLater()
+    {
+        Play.Boot(p1: false);
+        string hit = "console gis HIT,name(gale),p2_toad_tongue_atk";  // 8 damage
+        for (int i = 0; i < 5; i++) Play.Run(hit, "frames 15");
+        Assert.Equal(68, PT2.gale_interacter.stats.hp);
+        Play.Run("frames 180", hit, "frames 15");
+        Assert.Equal(60, PT2.gale_interacter.stats.hp);
+    }
+
+    [Fact]
     public void GalesHitReachesBaineWhoProtests()
     {
         Play.Boot(p1: true);
