@@ -385,13 +385,13 @@ public static class Prefabs
         Circle(go, 1.5f, false, 0f, 0.5f);
         go.AddComponent<Mover2>();
         Graphic(go, true);
-        Hit(go, TEAM.ENEMY, 2f, 2f, "HitboxFront", false, 1.5f, 0f);
-        Hit(go, TEAM.ENEMY, 2f, 2f, "HitboxBack", false, -1.5f, 0f);
+        Hit(go, TEAM.ENEMY, 2f, 2f, "HitboxFront", false, -1.5f, 0f);
+        Hit(go, TEAM.ENEMY, 2f, 2f, "HitboxBack", false, 1.5f, 0f);
         Hit(go, TEAM.ENEMY, 16f, 4f, "HitboxWindAll");
-        Hurt(go, TEAM.ENEMY, 2f, 2f, "HurtboxFront", false, 1.5f, 0f);
+        Hurt(go, TEAM.ENEMY, 2f, 2f, "HurtboxFront");
         Hurt(go, TEAM.ENEMY, 1f, 1f, "HurtboxScar", false, 0f, 1.5f);
-        Hurt(go, TEAM.ENEMY, 1.5f, 2f, "HurtboxBack1", false, -1f, 0f);
-        Hurt(go, TEAM.ENEMY, 1.5f, 2f, "HurtboxBack2", false, -2f, 0f);
+        Hurt(go, TEAM.ENEMY, 1.5f, 2f, "HurtboxBack1", false, 1f, 0f);
+        Hurt(go, TEAM.ENEMY, 1.5f, 2f, "HurtboxBack2", false, 2f, 0f);
         Finish<P1BossToadLogic>(go);
 
         go = Actor<P1BossDrakeLogic>("Enemy", 3f, 2f, true, true);
