@@ -23,9 +23,32 @@ public class CombatTests
         Component toad = PT2.director.name_transform_map["toad"].GetComponent<GreenToadLogic>();
         Play.Printed(true);
         int[] hp = new int[3];
-        for (int i = 0; i < 3; i++) { Play.Run("hold D", "frames 2", "hold", "frames 12"); hp[i] = Hp(toad); }
+        float t = Time.time;
+        for (int i = 0; i < 3; i++) { Play.Run("hold D", "frames 2", "hold", "frames 14"); hp[i] = Hp(toad); }
         Assert.Equal(new[] { 30, 20, 5 }, hp);
-        Assert.Contains("ipeas: GALE_METAL_WPN vs ", Play.Printed());
+        Assert.Contains("ipeas: GALE_METAL_WPN vs HIDE", Play.Printed());  // the toad's prefab material
+        Assert.True(Time.time - t < 0.75f, "no hit-stop: " + (Time.time - t)); // 48 frames are 0.8 s, less each hit's pause
+    }
+
+    [Fact]
+    public void P2GaleShrugsOffAFifthQuickHitButIsHurtAgainThreeSecondsLater()
+    {
+        Play.Boot(p1: false);
+        string hit = "console gis HIT,name(gale),p2_toad_tongue_atk";  // 8 damage
+        for (int i = 0; i < 5; i++) Play.Run(hit, "frames 15");
+        Assert.Equal(68, PT2.gale_interacter.stats.hp);
+        Play.Run("frames 180", hit, "frames 15");
+        Assert.Equal(60, PT2.gale_interacter.stats.hp);
+    }
+
+    [Fact]
+    public void GalesHitReachesBaineWhoProtests()
+    {
+        Play.Boot(p1: true);
+        Play.Run("console load p1_village 0", "frames 120", "console gis put,gale,name(baine)+vec3(-1/0/0)", "hold RightArrow", "frames 1", "hold", "frames 20");
+        Play.Printed(true);
+        Play.Run("hold D", "frames 2", "hold", "frames 40");
+        Assert.Matches("DialogueText: (Ow! Watch it!|Hey, I'm on your side!|Ouch! Not me!)", Play.Printed());
     }
 
     [Fact]

@@ -26,6 +26,10 @@ public class EnemyTests
         Assert.True(Hp < 30);
         Assert.NotEqual(slug_x, slug.position.x);
         Assert.True(bee.position.x > bee_x + 1f);
+        float bee_y = bee.position.y;   // a second bee dies near the first: the first is angered and rises to charge Gale
+        Play.Run("console gis SPAWN_enemy,VarmintLogic,tmx(52/118.5),init$InitializeBee,movement_instructions$tmx(52/118.5)", "frames 10");
+        Play.Run("console gis HIT,tmx(52/118.5),p1_slug,orientation$FRIENDLY", "frames 40");
+        Assert.True(bee.position.y > bee_y + 0.5f, "bee at " + bee.position);
         int hp = Hp;
         Play.Run("console gis put,gale,tmx(22/118)", "hold RightArrow", "frames 240");   // she walks under the bat into the bee's route
         Assert.True(bat.position.y < 11f);
@@ -42,13 +46,15 @@ public class EnemyTests
     }
 
     [Fact]
-    public void KeeperGunnerPatrols()
+    public void KeeperGunnerPatrolsAndFallsToGalesCombo()
     {
         Transform gunner = Near(false, "p2_lab", "gunner", -3f);
         float x = gunner.position.x;
         Play.Run("frames 60");
         Assert.True(gunner.position.x > x + 2f);
         Assert.Equal(1f, gunner.localScale.x);
+        for (int i = 0; i < 5; i++) Play.Run("console gis put,gale,name(gunner)+vec3(-0.3/0/0)", "hold D", "frames 2", "hold", "frames 14");
+        Assert.False(gunner.gameObject.activeSelf);   // two combos (35 + 10) take its 40 hp, and its death runs to the end
     }
 
     [Fact]
@@ -195,6 +201,10 @@ public class EnemyTests
         Near(true, "p1_puzzle", "snake_statue", -10f);
         Play.Run("frames 60");
         Assert.True(Hp < 30);
+        Play.Run("frames 180", "console gis put,gale,name(arrow_plate)+vec3(-1.5/0/0)");
+        int hp = Hp;
+        Play.Run("console gis puzzle,id$3,msg$ON", "frames 10");
+        Assert.Equal(hp - 4, Hp);   // the plate's arrow (4) leaves the plate and hits Gale before the statue's darts (3)
     }
 
     [Fact]
