@@ -81,16 +81,23 @@ public class ItemsMenuTests
     [Fact]
     public void AmandasLineWalksHerToThePondWithTheCameraAndTurnsHerBack()
     {
-        Play.Boot(p1: true);
+        Transform gale = Play.Boot(p1: true).transform;
         Play.Run("console load p1_village 0", "frames 120", "console gis put,gale,tmx(36.6/118)", "frames 30", "hold D", "frames 1", "hold", "frames 120");
         Assert.Contains("[text] DialogueText: Come, I'll show you the pond!", Play.Printed());
         Transform amanda = PT2.director.name_transform_map["amanda"];
         Play.Run("hold D", "frames 1", "hold", "frames 100");
-        Assert.Equal(33f, amanda.position.x);                               // MOVE_NPC walked her to the pond
+        Assert.Equal(33f, amanda.position.x);                               // SHORT_WALK walked her to the pond
         Assert.Equal(33f, PT2.camera_control._transform.position.x, 1);     // MOVE_CAMERA,npc= : the camera follows her
         Assert.True(amanda.localScale.x < 0f);
         Play.Run("frames 40");
         Assert.True(amanda.localScale.x > 0f);                              // FLIP_NPC turned her back to Gale
+        Play.Run("frames 300", "hold D", "frames 1", "hold", "frames 200");
+        Assert.Contains("[text] DialogueText: The fish jump just like that!", Play.Printed());
+        Assert.Equal(36f, amanda.position.x);                               // the line went on past SHORT_WALK to her walk back
+        Assert.False(PT2.director.is_directing);
+        float x = gale.position.x;
+        Play.Run("hold LeftArrow", "frames 30", "hold");
+        Assert.True(gale.position.x < x - 0.5f);                            // Gale has control back
     }
 
     [Fact]

@@ -36,7 +36,7 @@ public class SA_AnimateLogic : UnityEngine.MonoBehaviour, IScriptAction
             {
                 return this._sa_status;
             }
-            return ((!(this._end_animation == null)) ? ScriptActionStatus.NOT_FINISHED : ScriptActionStatus.FINISHED);
+            return ((!(this._end_animation == null)) ? ScriptActionStatus.LAST_ACTION : ScriptActionStatus.FINISHED);
         }
         return ScriptActionStatus.NOT_FINISHED;
     }
