@@ -109,11 +109,13 @@ public class WorldTests
         Assert.Equal("village_sky", sky.sharedMaterial.mainTexture.name);
 
         // Up at the pipe stairs' node 0 carries Gale up to node 1 on the ledge, and Up there brings her back
+        Play.Printed(true);
         Play.Run("console gis put,gale,tmx(68/118)", "frames 20", "hold RightArrow", "frames 20", "hold", "frames 10",
                  "hold UpArrow", "frames 5", "hold", "frames 240");
         Assert.True(Vector3.Distance(new Vector3(75f, 18.22f, 0f), hero.transform.position) < 0.1f);
         Play.Run("hold UpArrow", "frames 5", "hold", "frames 240");
         Assert.True(Vector3.Distance(new Vector3(70f, 8.22f, 0f), hero.transform.position) < 0.1f);
+        Assert.DoesNotContain("not found in memory", Play.Printed());      // the room holds the stairs' sound
 
         // the save point's trigger runs its GIS when Gale walks into it
         Play.Printed(true);
