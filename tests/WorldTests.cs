@@ -139,10 +139,12 @@ public class WorldTests
         Play.Run("console gis put,gale,tmx(10.5/118)", "frames 10", "hold RightArrow", "frames 2", "hold S", "frames 8", "hold D", "frames 2", "hold", "frames 60");
         Assert.False(Play.Find("wall1").GetComponent<BoxCollider2D>().enabled);
 
-        // `console hit 2` activates puzzle 2: the lift door rises from y 9.5 to 13.5
+        // the first hit on switch 2 lifts the door of puzzle 2 from y 9.5 to 13.5; `console hit 2` brings it back down
+        Play.Run("console gis put,gale,tmx(20.5/118)", "frames 10", "hold RightArrow", "frames 2", "hold S", "frames 12", "hold D", "frames 2", "hold", "frames 90");
+        Assert.Equal(13.5f, Play.Find("door2").transform.position.y, 0.01f);
         Assert.Equal("Activated switches", Play.Run("console hit 2"));
         Play.Run("frames 90");
-        Assert.Equal(13.5f, Play.Find("door2").transform.position.y, 0.01f);
+        Assert.Equal(9.5f, Play.Find("door2").transform.position.y, 0.01f);
 
         // puzzle 3 switched on: the arrow plate (42, 11) shoots to the left
         Play.Run("console gis puzzle,id$3,msg$FLIP_ON", "frames 20");
