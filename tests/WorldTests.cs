@@ -109,11 +109,13 @@ public class WorldTests
         Assert.Equal("village_sky", sky.sharedMaterial.mainTexture.name);
 
         // Up at the pipe stairs' node 0 carries Gale up to node 1 on the ledge, and Up there brings her back
+        Play.Printed(true);
         Play.Run("console gis put,gale,tmx(68/118)", "frames 20", "hold RightArrow", "frames 20", "hold", "frames 10",
                  "hold UpArrow", "frames 5", "hold", "frames 240");
         Assert.True(Vector3.Distance(new Vector3(75f, 18.22f, 0f), hero.transform.position) < 0.1f);
         Play.Run("hold UpArrow", "frames 5", "hold", "frames 240");
         Assert.True(Vector3.Distance(new Vector3(70f, 8.22f, 0f), hero.transform.position) < 0.1f);
+        Assert.DoesNotContain("not found in memory", Play.Printed());      // the room holds the stairs' sound
 
         // the save point's trigger runs its GIS when Gale walks into it
         Play.Printed(true);
@@ -137,10 +139,12 @@ public class WorldTests
         Play.Run("console gis put,gale,tmx(10.5/118)", "frames 10", "hold RightArrow", "frames 2", "hold S", "frames 8", "hold D", "frames 2", "hold", "frames 60");
         Assert.False(Play.Find("wall1").GetComponent<BoxCollider2D>().enabled);
 
-        // `console hit 2` activates puzzle 2: the lift door rises from y 9.5 to 13.5
+        // the first hit on switch 2 lifts the door of puzzle 2 from y 9.5 to 13.5; `console hit 2` brings it back down
+        Play.Run("console gis put,gale,tmx(20.5/118)", "frames 10", "hold RightArrow", "frames 2", "hold S", "frames 12", "hold D", "frames 2", "hold", "frames 90");
+        Assert.Equal(13.5f, Play.Find("door2").transform.position.y, 0.01f);
         Assert.Equal("Activated switches", Play.Run("console hit 2"));
         Play.Run("frames 90");
-        Assert.Equal(13.5f, Play.Find("door2").transform.position.y, 0.01f);
+        Assert.Equal(9.5f, Play.Find("door2").transform.position.y, 0.01f);
 
         // puzzle 3 switched on: the arrow plate (42, 11) shoots to the left
         Play.Run("console gis puzzle,id$3,msg$FLIP_ON", "frames 20");
