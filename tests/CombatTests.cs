@@ -39,6 +39,8 @@ public class CombatTests
         Assert.Equal(68, PT2.gale_interacter.stats.hp);
         Play.Run("frames 180", hit, "frames 15");
         Assert.Equal(60, PT2.gale_interacter.stats.hp);
+        for (int i = 0; i < 3; i++) Play.Run("frames 181", hit, "frames 10", hit, "frames 15");   // two hits 10 frames apart both land,
+        Assert.Equal(12, PT2.gale_interacter.stats.hp);   // the pooled hitbox back at the same spot, at each phase of the 0.025 s physics step
     }
 
     [Fact]

@@ -34,6 +34,7 @@ namespace UnityEngine
             {
                 if (_enabled == value) return;
                 _enabled = value;
+                if (!value && this is Collider2D c) Physics2D.ColliderOff(c);
                 if (!awoken || !_go.in_scene || !_go.activeInHierarchy) return;
                 Engine.Message(this, value ? "OnEnable" : "OnDisable");
             }

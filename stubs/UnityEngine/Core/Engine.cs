@@ -162,6 +162,7 @@ namespace UnityEngine
             {
                 if (now) { if (!c.awoken) Wake(c); else if (c is MonoBehaviour b && b.enabled) Message(b, "OnEnable"); }
                 else if (c.awoken && c is MonoBehaviour b && b.enabled) Message(b, "OnDisable");
+                else if (c is Collider2D col) Physics2D.ColliderOff(col);
             }
         }
         // The components of go and of its children that are active in themselves (go's own flag is not looked at).
