@@ -40,7 +40,10 @@ public class MovementTests
     public void GaleWadesThroughTheShallowPoolAndSlipsOffTheSteepSlope(bool p1, string room, float x)
     {
         GameObject hero = Play.Boot(p1);
-        Play.Run("console load " + room + " 0", "frames 120", "console gis put,gale,vec3(" + x + "/8.5/0)", "frames 10");
+        Play.Run("console load " + room + " 0", "frames 120", "console gis put,gale,vec3(" + (x + 8.5f) + "/12/0)");   // dropped on the ridge's peak
+        Vector3 q = After(hero, "", 150);
+        Assert.True(Mathf.Abs(q.x - x - 8.5f) > 2f && q.y < 9f, "slipped off the peak: " + q);
+        Play.Run("console gis put,gale,vec3(" + x + "/8.5/0)", "frames 10");
         float floor = hero.transform.position.y;
         Vector3 p = After(hero, "RightArrow", 50);
         Assert.InRange(p.x, x + 2f, x + 6f);            // in the pool (x+2 to x+6), walking on its floor
@@ -49,7 +52,7 @@ public class MovementTests
         p = After(hero, "", 30);
         Assert.True(p.y > floor + 1f, "landed on the slope: " + p);
         Assert.Contains("EXITED WATER!!", Play.Printed());
-        Vector3 q = After(hero, "", 60);
+        q = After(hero, "", 60);
         Assert.True(q.x < p.x && Mathf.Abs(q.y - floor) < 0.01f, "slipped down: " + q);
     }
 

@@ -140,6 +140,10 @@ public class Mover2 : MonoBehaviour {
         gameObject.layer = GL.num_layer_IGNORE;
         float scan = Mathf.Max(0.5f, 3f * (raycast_origins.bottom_right.x - raycast_origins.bottom_left.x));
         Vector2 angles = new Vector2(_FootSlopeAngle(raycast_origins.bottom_left, scan, 1), _FootSlopeAngle(raycast_origins.bottom_right, scan, -1));
+        if (angles.x < 0 && angles.y < 0) {
+            // on a peak both feet's ground falls away outward: each face slips her off on its own side (x: right, y: left)
+            angles = new Vector2(-angles.y, -angles.x);
+        }
         gameObject.layer = old_layer;
         return angles;
     }
