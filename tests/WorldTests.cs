@@ -30,6 +30,12 @@ public class WorldTests
         Play.Boot();
         Assert.Contains("hit [switch ids", Play.Run("console help"));
         Assert.Contains("does not exist", Play.Run("console load no_such_room"));
+        Assert.Contains("nothing spawned", Play.Run("console gis SPAWN_enemy,EnemySlime,name(gale)+vec3(3/0/0)")); // a prefab, no class
+        Assert.Contains("not spawned", Play.Run("console gis SPAWN_enemy,MineLogic,name(gale)+vec3(1/0/0)"));     // no set-up
+        Play.Run("frames 60");
+        Assert.Contains("not found", Play.Run("show SlimeLogic(Clone)"));
+        Assert.Contains("active=False", Play.Run("show MineLogic(Clone)"));
+        Assert.Equal(100, PT2.gale_interacter.stats.hp);
     }
 
     [Fact]

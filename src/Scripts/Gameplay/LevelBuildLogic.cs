@@ -405,10 +405,22 @@ public class LevelBuildLogic : MonoBehaviour
     {
         string kind;
         if (!GIS_ENEMY_NAMES.TryGetValue(args[1], out kind)) kind = args[1];
+        Type type = typeof(LevelBuildLogic).Assembly.GetType(kind);
+        if (type == null) throw new Exception("SPAWN_enemy: no enemy class '" + kind + "', nothing spawned");
         GameObject go = _SpawnGameObjectAndPoolDuringRuntime(kind, position ?? Vector3.zero);
         if (go == null) return;
-        Component comp = go.GetComponent(typeof(LevelBuildLogic).Assembly.GetType(kind));
+        try { _GIS_SetUpEnemy(go.GetComponent(type), args, position); }
+        catch (Exception e)
+        {
+            // a set-up that fails leaves nothing in the room
+            _level_objects.Remove(go);
+            go.Recycle();
+            throw new Exception("SPAWN_enemy: " + kind + " not spawned: " + e.Message);
+        }
+    }
 
+    void _GIS_SetUpEnemy(Component comp, string[] args, Vector3? position)
+    {
         foreach (MethodInfo m in comp.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance))
         {
             if (!m.Name.StartsWith("GIS_Initialize")) continue;
@@ -429,7 +441,7 @@ public class LevelBuildLogic : MonoBehaviour
             int split = args[i].IndexOf('$');
             if (split > 0) a[args[i].Substring(0, split)] = args[i].Substring(split + 1);
         }
-        go.transform.position = position ?? PT2.GIS_ParseVec(args[2]);
+        comp.transform.position = position ?? PT2.GIS_ParseVec(args[2]);
         foreach (string method_name in a["init"].Split(';')) _Invoke(comp, method_name, a);
     }
 
