@@ -1235,7 +1235,7 @@ public class P1BossDrakeLogic: MonoBehaviour, IOwnHurtbox, IMessageInterface
 			else
 			{
 				GL.C_ElasticMoveTransform(_ensnared_objects[i], _transform.position + new Vector3(0f, _scalar, 0f), 0.3f);
-				_ensnared_objects[i].GetComponent<Collider2D>().enabled = false;
+				if ( _ensnared_objects[i].gameObject.layer != GL.num_layer_PLAYER ) _ensnared_objects[i].GetComponent<Collider2D>().enabled = false;
 			}
 		}
 	}
