@@ -396,9 +396,9 @@ public static class Prefabs
 
         go = Actor<P1BossDrakeLogic>("Enemy", 3f, 2f, true, true);
         Hit(go, TEAM.ENEMY, 2f, 2f, "HitboxCirc", true);
-        Hit(go, TEAM.ENEMY, 2f, 1f, "HitboxTail", false, -2f, -0.5f);
-        Hurt(go, TEAM.ENEMY, 2f, 2f, "HurtboxFront", false, 1f, 0f, MAT.TOUGH_HIDE);
-        Hurt(go, TEAM.ENEMY, 2f, 2f, "HurtboxBack", false, -1f, 0f, MAT.TOUGH_HIDE);
+        Hit(go, TEAM.ENEMY, 2f, 1f, "HitboxTail", false, 2f, -0.5f);
+        Hurt(go, TEAM.ENEMY, 2f, 2f, "HurtboxFront", mat: MAT.TOUGH_HIDE);
+        Hurt(go, TEAM.ENEMY, 2f, 2f, "HurtboxBack", mat: MAT.TOUGH_HIDE);
         Hurt(go, TEAM.ENEMY, 2f, 2f, "HurtboxCirc", true);
         Finish<P1BossDrakeLogic>(go);
 
