@@ -185,14 +185,25 @@ public class EnemyTests
     }
 
     [Fact]
-    public void BossDrakeRisesForLootInItsArenaAndRolls()
+    public void BossDrakeRisesForBainesFoodAsGaleWalksInRollsAndChompsHer()
     {
-        Transform drake = Near(true, "p1_boss_drake", "boss_drake", -6f);
-        Play.Run("frames 60");
-        Assert.Equal(40f, drake.position.x);
-        Play.Run("console gis SPAWN_loot,1,pos$tmx(30/117)", "frames 800");
-        Assert.True(drake.position.x > 32f);
-        Assert.Contains("Here comes the roll!", Play.Printed());
+        GameObject hero = Play.Boot(true);
+        Play.Run("console load p1_boss_drake 0", "frames 120");
+        Transform drake = PT2.director.name_transform_map["boss_drake"];
+        Play.Run("hold RightArrow", "frames 120", "hold", "frames 300");   // on her way in Baine tosses his food; the drake comes up for it
+        float x = drake.position.x;
+        Assert.NotEqual(40f, x);
+        Play.Run("frames 800");
+        Assert.True(Mathf.Abs(drake.position.x - x) > 2f);   // and rolls
+        BoxCollider2D back = System.Array.Find(drake.GetComponentsInChildren<BoxCollider2D>(), b => b.name == "HurtboxBack");
+        Assert.True(back.transform.localPosition.x + back.offset.x > 1.5f);   // behind it: +x, its face on -x at localScale one
+        Play.Run("frames 1800");   // it bounces and quakes, and Baine tosses food for its chomp
+        Collider2D food = null;
+        for (int i = 0; i < 80 && food == null; i++, Play.Run("frames 5")) food = Physics2D.OverlapArea(new Vector2(5f, 7.5f), new Vector2(51f, 8.5f), GL.mask_LOOT);
+        int hp = Hp;
+        Play.Run("console gis put,gale,vec3(" + food.transform.position.x + "/8.3/0)", "frames 300");   // Gale takes the food: the drake chomps her
+        Assert.True(Hp < hp);
+        Assert.Equal(8.22f, hero.transform.position.y, 1);   // and she stands on the floor afterwards
     }
 
     [Fact]
