@@ -152,6 +152,11 @@ public class EnemyTests
         Assert.True(Hp < 30);
         Bounds fight = PT2.camera_control.camera_configs[1];        // the fight's camera stays in config 1
         Assert.InRange(Play.Find("MainCam").transform.position.y, fight.min.y + 11.8f, fight.max.y - 11.8f);
+        Play.Printed(true);
+        Play.Run("console gis put,gale,tmx(79/44)", "hold RightArrow", "frames 420", "hold"); // it leaps onto her at the right wall
+        Assert.Contains("Unstuck at iteration", Play.Printed());
+        Assert.InRange(PT2.gale_interacter.transform.position.x, 31f, 80.5f); // she is freed inside the arena
+        Assert.True(PT2.gale_interacter.transform.position.y > 81.5f);
     }
 
     [Fact]
