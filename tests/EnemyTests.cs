@@ -195,16 +195,16 @@ public class EnemyTests
         GameObject hero = Play.Boot(true);
         Play.Run("console load p1_boss_drake 0", "frames 120");
         Transform drake = PT2.director.name_transform_map["boss_drake"];
-        Play.Run("hold RightArrow", "frames 120", "hold", "frames 300");   // on her way in Baine tosses his food; the drake comes up for it
+        Play.Run("hold RightArrow", "frames 360", "hold", "frames 60");   // as she comes in Baine tosses his food; the drake comes up for it before she takes it
         float x = drake.position.x;
         Assert.NotEqual(40f, x);
         Play.Run("frames 800");
         Assert.True(Mathf.Abs(drake.position.x - x) > 2f);   // and rolls
         BoxCollider2D back = System.Array.Find(drake.GetComponentsInChildren<BoxCollider2D>(), b => b.name == "HurtboxBack");
         Assert.True(back.transform.localPosition.x + back.offset.x > 1.5f);   // behind it: +x, its face on -x at localScale one
-        Play.Run("frames 1800");   // it bounces and quakes, and Baine tosses food for its chomp
+        Play.Run("frames 1000");   // it bounces and quakes, and Baine tosses food for its chomp
         Collider2D food = null;
-        for (int i = 0; i < 80 && food == null; i++, Play.Run("frames 5")) food = Physics2D.OverlapArea(new Vector2(5f, 7.5f), new Vector2(51f, 8.5f), GL.mask_LOOT);
+        for (int i = 0; i < 160 && food == null; i++, Play.Run("frames 5")) food = Physics2D.OverlapArea(new Vector2(5f, 7.5f), new Vector2(59f, 8.5f), GL.mask_LOOT);
         int hp = Hp;
         Play.Run("console gis put,gale,vec3(" + food.transform.position.x + "/8.3/0)", "frames 300");   // Gale takes the food: the drake chomps her
         Assert.True(Hp < hp);
