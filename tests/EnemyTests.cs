@@ -181,19 +181,20 @@ public class EnemyTests
     public void PeaceKeeperWakesFollowsAndWarnsGaleAndItsAngryTornadoHurtsHer()
     {
         Transform keeper = Near(false, "p2_boss", "peacekeeper", -4f);
-        Play.Run("frames 330");
+        Play.Run("console gis uncommon_sfx,metal_sweetener_1", "frames 330");   // its defeat's sound is in the room's memory
         Assert.True(keeper.position.x < 39.5f);
         for (int i = 0; i < 5; i++) Play.Run("hold D", "frames 1", "hold", "frames 90");
         Assert.Contains("[text] DialogueText: COMMENCING REMOVAL.", Play.Printed());
         Play.Run("console gis send_message,peacekeeper,1", "frames 400"); // angry: it walks at Gale and spins its tornado
         Assert.True(Hp < 100);
+        Assert.DoesNotContain("not found in memory", Play.Printed());
     }
 
     [Fact]
     public void BossDrakeRisesForBainesFoodAsGaleWalksInRollsAndChompsHer()
     {
         GameObject hero = Play.Boot(true);
-        Play.Run("console load p1_boss_drake 0", "frames 120");
+        Play.Run("console load p1_boss_drake 0", "frames 120", "console gis uncommon_sfx,p1_poison_creep");   // a landing lava rock's sound
         Transform drake = PT2.director.name_transform_map["boss_drake"];
         Play.Run("hold RightArrow", "frames 360", "hold", "frames 60");   // as she comes in Baine tosses his food; the drake comes up for it before she takes it
         float x = drake.position.x;
@@ -209,6 +210,7 @@ public class EnemyTests
         Play.Run("console gis put,gale,vec3(" + food.transform.position.x + "/8.3/0)", "frames 300");   // Gale takes the food: the drake chomps her
         Assert.True(Hp < hp);
         Assert.Equal(8.22f, hero.transform.position.y, 1);   // and she stands on the floor afterwards
+        Assert.DoesNotContain("not found in memory", Play.Printed());
     }
 
     [Fact]
