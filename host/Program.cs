@@ -45,7 +45,8 @@ public static class GameHost
                 Engine.Hold(keys);
                 return "holding " + string.Join(" ", keys);
             case "frames":
-                int n = words.Length > 1 ? int.Parse(words[1]) : 1;
+                int n = 1;
+                if (words.Length > 1 && !int.TryParse(words[1], out n)) return "bad frame count " + words[1];
                 for (int i = 0; i < n; i++) Engine.Frame();
                 return "";
             case "console":

@@ -12,6 +12,7 @@ public class BootTests
         Assert.NotNull(PT2.hud_battery);
         Assert.Equal(PT2.save_file.DEBUG_save_room, LevelBuildLogic.level_name);
         Assert.Contains("[text] CapacityText: Capacity:", Play.Printed());
+        Assert.Equal("bad frame count x", Play.Run("frames x"));
     }
 
     [Fact]
