@@ -452,7 +452,7 @@ public class PipeNodeLogic : MonoBehaviour{
 	// ***** ---------- Forwarding Instructions ----------
 
 	void _ProcessForwardingInstructions(){
-		string target_lang = "from$"+_from_node_id;
+		string target_lang = "from$"+_from_node_id+",";
 		string[] forwards = _forwarding.Split('|');
 		for(int i=0; i<forwards.Length; i++){
 			if(forwards[i].StartsWith(target_lang)){
@@ -497,12 +497,12 @@ public class PipeNodeLogic : MonoBehaviour{
 				break;
 			
 			case "wait":
-				float time_passed = float.Parse(instruction_and_parameters[1]);
+				float time_passed = float.Parse(instruction_and_parameters[1], System.Globalization.CultureInfo.InvariantCulture);
 				LeanTween.delayedCall(time_passed, _ProcessActionsToDo);
 				return;
 
 			case "audio":
-				float new_vol = float.Parse(instruction_and_parameters[1]);
+				float new_vol = float.Parse(instruction_and_parameters[1], System.Globalization.CultureInfo.InvariantCulture);
 				DebugTexter.Inform("Tweaked AUDIO: "+new_vol);
 				my_looping_audio.AdjustVolumeGradually(new_vol, 0.04f);
 				break;
