@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class NpcLogic : MonoBehaviour, IScriptActionMoveable
 {
@@ -376,7 +377,7 @@ public class NpcLogic : MonoBehaviour, IScriptActionMoveable
                 if (_travel_index >= tokens.Length)
                     _travel_index = 0;
 
-                _travel_goal_x = float.Parse(tokens[_travel_index]);
+                _travel_goal_x = float.Parse(tokens[_travel_index], CultureInfo.InvariantCulture);
                 //Set up the movement
 
                 if (_travel_goal_x > _transform.position.x)
@@ -503,7 +504,7 @@ public class NpcLogic : MonoBehaviour, IScriptActionMoveable
                 break;
 
             case "pace":
-                float f_walk_dist = float.Parse(tokens[1]);
+                float f_walk_dist = float.Parse(tokens[1], CultureInfo.InvariantCulture);
                 int i_loops = int.Parse(tokens[2]);
                 float start_pos_x = _transform.position.x;
 
@@ -547,31 +548,31 @@ public class NpcLogic : MonoBehaviour, IScriptActionMoveable
         //Create the timeless back-and-forth pattern
         if (num_sets == 0)
         {
-            return (start_pos_x + tiles_to_walk_each_set).ToString() + "," + (start_pos_x - tiles_to_walk_each_set).ToString();
+            return (start_pos_x + tiles_to_walk_each_set).ToString(CultureInfo.InvariantCulture) + "," + (start_pos_x - tiles_to_walk_each_set).ToString(CultureInfo.InvariantCulture);
         }
 
         //Otherwise we wanna create its start, onwards 'num_sets' times, then backawrds 'num_sets' times, then back to start
-        string final = start_pos_x.ToString() + ',';
+        string final = start_pos_x.ToString(CultureInfo.InvariantCulture) + ',';
         float curr_x = start_pos_x;
         for (int i = 0; i < num_sets; i++)
         {
             curr_x += tiles_to_walk_each_set;
-            final += curr_x.ToString() + ',';
+            final += curr_x.ToString(CultureInfo.InvariantCulture) + ',';
         }
 
         for (int i = 0; i < num_sets * 2; i++)
         {
             curr_x -= tiles_to_walk_each_set;
-            final += curr_x.ToString() + ',';
+            final += curr_x.ToString(CultureInfo.InvariantCulture) + ',';
         }
 
         for (int i = 1; i < num_sets; i++)
         {
             curr_x += tiles_to_walk_each_set;
             if (i + 1 == num_sets)
-                final += curr_x.ToString();
+                final += curr_x.ToString(CultureInfo.InvariantCulture);
             else
-                final += curr_x.ToString() + ',';
+                final += curr_x.ToString(CultureInfo.InvariantCulture) + ',';
         }
 
         if (num_sets == 1)
