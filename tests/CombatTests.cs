@@ -57,12 +57,17 @@ public class CombatTests
     public void ABanditStrikesGaleAndTheHeartsHudCountsDown()
     {
         GameObject hero = Play.Boot(p1: true);
-        BanditAhead(hero, 5f);
+        Transform bandit = BanditAhead(hero, 5f);
         Play.Printed(true);
         Play.Run("frames 150");
         int hp = PT2.gale_interacter.stats.hp;
         Assert.True(hp < 30, "hp " + hp);
         Assert.Contains("[text] HPDisplay: " + hp, Play.Printed());
+        // charging, it turns back when she gets behind it
+        FieldInfo state = typeof(P1WarriorLogic).GetField("StateFn", BindingFlags.NonPublic | BindingFlags.Instance);
+        for (int i = 0; i < 900 && (state.GetValue(bandit.GetComponent<P1WarriorLogic>()) as System.Action)?.Method.Name != "_STATE_BanditChargeAtk2"; i++) Play.Run("frames 1");
+        Play.Run($"console gis put,gale,vec3({bandit.position.x - 4f * Mathf.Sign(bandit.localScale.x)}/{bandit.position.y}/0)", "frames 30");
+        Assert.Equal(Mathf.Sign(hero.transform.position.x - bandit.position.x), Mathf.Sign(bandit.localScale.x));
     }
 
     [Fact]

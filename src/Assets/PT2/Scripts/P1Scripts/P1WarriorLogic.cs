@@ -1349,10 +1349,14 @@ DebugTexter.Inform("Slash Attack!");
       // --- Take turns if the player is not on your direction
       if ( _transform.localScale.x > 0 ) {
         if ( PT2.gale_script.GetTransform().position.x < _transform.position.x ) {
+          _transform.localScale = GL.flipped_x;
+          if ( _type == WARRIOR_TYPE.ARCISH ) _transform.localScale *= 1.2f;
           _Bandit_GoToState(BANDIT_STATE.CHARGE_ATK_2);
         }
       } else {
         if ( PT2.gale_script.GetTransform().position.x > _transform.position.x ) {
+          _transform.localScale = Vector3.one;
+          if ( _type == WARRIOR_TYPE.ARCISH ) _transform.localScale *= 1.2f;
           _Bandit_GoToState(BANDIT_STATE.CHARGE_ATK_2);
         }
       }
