@@ -99,6 +99,7 @@ public class FruitLogic : MonoBehaviour, IOwnHurtbox, IOwnHitbox, IGaleJumpable
       _InitDuriFruit(fruit_profile, instruction, object_code, destroyed_GIS);
       break;
     case FRUIT_TYPE.ORANGE:
+      _fruit_type = FRUIT_TYPE.ORANGE;
       break;
     default:
       throw new System.Exception("Unrecognized FRUIT type id: " + fruit_profile);
