@@ -422,7 +422,15 @@ public class HitSwitchLogic : MonoBehaviour, IPuzzleElement, IOwnHurtbox
       _current_time -= Time.deltaTime;
       if (_current_time < 0f && _profile == -3)
       {
-        LevelBuildLogic.BroadcastPuzzleMsg(_puzzle_id, _MoveToNextState());
+        PUZZLE_MSG msg = _MoveToNextState();
+        if (_gis_puzzle_map == null)
+        {
+          LevelBuildLogic.BroadcastPuzzleMsg(_puzzle_id, msg);
+        }
+        else
+        {
+          PT2.GIS_Execute_GisPuzzleMap(_gis_puzzle_map, msg);
+        }
       }
     }
   }
