@@ -246,11 +246,13 @@ public class FunnelStart : MonoBehaviour, IMessageInterface
 
         if(color_string == null)
         {
-            _sprite.color = Color.white;
+            _sprite.color = new Color(1.0f, 1.0f, 1.0f, _sprite.color.a);
         }
         else
         {
-            _sprite.color = GL.C_HexToColor(color_string, 255);
+            Color hex_color = GL.C_HexToColor(color_string, 255);
+            hex_color.a = _sprite.color.a;
+            _sprite.color = hex_color;
         }
 
         _GraphicAction(_is_open ? DOOR_ACTION.OPENED : DOOR_ACTION.CLOSED);
