@@ -75,6 +75,10 @@ public class EnemyTests
         Play.Run("frames 100");
         Assert.True(Hp < 30);
         Assert.True(toad.position.x < 107f);
+        // the lab toad that has lost sight of Gale (up on the ledge) gives her up
+        Component lab_toad = Near(false, "p2_lab", "toad", -3f).GetComponent<GreenToadLogic>();
+        Play.Run("frames 90", "console gis put,gale,tmx(140/109)", "frames 1200");
+        Assert.Null(typeof(GreenToadLogic).GetField("_target", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(lab_toad));
     }
 
     [Fact]

@@ -542,6 +542,7 @@ public class GreenToadLogic : MonoBehaviour, IOwnHurtbox, IOwnHitbox, IGaleJumpa
 		}
 		if (this._last_hostile_sighting_count > 5)
 		{
+			this._target = null;
 			this._GoToP2ToadState(GreenToadLogic.P2_TOAD_STATE.HURT);
 			return;
 		}
