@@ -149,10 +149,10 @@ public class FlySentryLogic : MonoBehaviour, IOwnHurtbox, IGaleJumpable, IMessag
         _transform.localScale = (PT2.gale_script.GetTransform().position.x > _transform.position.x ? 
             Vector3.one : GL.flipped_x);
 
-        if (_wait_time > 4)
+        if (_misc_state_counter >= 20)
         { // wait until charge is done
             _GoToState(0);
-        } // if (_wait_time > 4)
+        } // if (_misc_state_counter >= 20)
     } // _STATE_ChargeShot()
 
     private void _STATE_TrackPlayer()
