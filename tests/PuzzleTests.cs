@@ -15,6 +15,10 @@ public class PuzzleTests
         Play.Run("console gis put,gale,tmx(50/118)", "frames 80");
         Assert.Equal(PUZZLE_MSG.FLIP_OFF, Msg(3));
         Assert.Equal(PUZZLE_MSG.FLIP_ON, Msg(4));
+        SpriteRenderer beam = Play.Find("laser_block").GetComponentInChildren<SpriteRenderer>();
+        for (int i = 0; i < 200 && beam.enabled; i++) Play.Run("frames 1");
+        Play.Run("console gis put,gale,tmx(46/118)", "frames 150");     // she left while the beam was off: back on, it finds her gone
+        Assert.Equal(PUZZLE_MSG.FLIP_OFF, Msg(4));
         Play.Run("console gis put,gale,tmx(66/118)", "frames 30");
         Assert.Equal(PUZZLE_MSG.ACTIVATE, Msg(5));
         Assert.Equal("True", Play.Run("console ql SI_TRUE,102&OC_PRESENT,pz_tripwire"));

@@ -83,7 +83,6 @@ public class MassCheckerLogic : MonoBehaviour {
             else {
                 if (_misc_counter >= _laser_turn_off_time) {
                     _misc_counter = 0;
-                    _currently_depressed = false;
                     _sprite.enabled = true;
                 }
             }
