@@ -79,13 +79,13 @@ public class AnimatedTileLogic : UnityEngine.MonoBehaviour
         if (array[0] == "alpha_sine")
         {
             this._USE_COLOR_SINE_TWEEN = true;
-            this._color1 = new UnityEngine.Color(this.sprite.color.r, this.sprite.color.g, this.sprite.color.b, float.Parse(array[1]));
-            this._color2 = new UnityEngine.Color(this.sprite.color.r, this.sprite.color.g, this.sprite.color.b, float.Parse(array[2]));
-            float num = float.Parse(array[3]);
+            this._color1 = new UnityEngine.Color(this.sprite.color.r, this.sprite.color.g, this.sprite.color.b, float.Parse(array[1], System.Globalization.CultureInfo.InvariantCulture));
+            this._color2 = new UnityEngine.Color(this.sprite.color.r, this.sprite.color.g, this.sprite.color.b, float.Parse(array[2], System.Globalization.CultureInfo.InvariantCulture));
+            float num = float.Parse(array[3], System.Globalization.CultureInfo.InvariantCulture);
             this._time_scale = 2f / num;
             if (array.Length > 4)
             {
-                this._effect_timer = float.Parse(array[4]);
+                this._effect_timer = float.Parse(array[4], System.Globalization.CultureInfo.InvariantCulture);
             }
             else
             {
@@ -98,7 +98,7 @@ public class AnimatedTileLogic : UnityEngine.MonoBehaviour
             this._effect_timer = 0f;
             this._color1 = PT2.GIS_ParseColor(array[1]);
             this._color2 = PT2.GIS_ParseColor(array[2]);
-            float num2 = float.Parse(array[3]);
+            float num2 = float.Parse(array[3], System.Globalization.CultureInfo.InvariantCulture);
             this._time_scale = 2f / num2;
         }
         else
@@ -108,7 +108,7 @@ public class AnimatedTileLogic : UnityEngine.MonoBehaviour
                 throw new Exception("Unrecognized 'effect' requested of AnimatedTileLogic! Culprit: " + array[0]);
             }
             this._USE_ROTATE_EFFECT = true;
-            this._effect_timer = float.Parse(array[1]);
+            this._effect_timer = float.Parse(array[1], System.Globalization.CultureInfo.InvariantCulture);
         }
     }
 
