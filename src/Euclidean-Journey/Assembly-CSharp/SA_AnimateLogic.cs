@@ -163,7 +163,7 @@ public class SA_AnimateLogic : UnityEngine.MonoBehaviour, IScriptAction
             {
                 this._sa_moveable.SA_SetFacing(FACING_BEHAVIOR.FACE_RIGHT);
             }
-            this._wait_time = float.Parse(array2[1]);
+            this._wait_time = float.Parse(array2[1], System.Globalization.CultureInfo.InvariantCulture);
             this._instruction = string.Join(",", array, 1, array.Length - 1);
         }
     }
