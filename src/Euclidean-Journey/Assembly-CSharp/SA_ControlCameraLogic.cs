@@ -33,6 +33,7 @@ public class SA_ControlCameraLogic : UnityEngine.MonoBehaviour, IScriptAction
 
     public void Initialize_FollowNpc(UnityEngine.Transform npc_to_follow, bool non_blocking_action = false)
     {
+        this._sa_status = ScriptActionStatus.NOT_FINISHED;
         this._non_blocked_action = non_blocking_action;
         this._wait_time = 0f;
         this.StateFn = new System.Action(this._STATE_WaitThenFinished);
