@@ -176,7 +176,7 @@ public static class Scene
 
         Transform heart = Add<HeartHudLogic>("HeartHud", g, -18f, 10.5f, 10f).transform;
         Sr("HeartGraphic", heart);
-        Tmp("HPDisplay", heart, 1.5f, 0f, "100");   // before the outline: HeartHudLogic.Awake overwrites the outline with it
+        Tmp("HPDisplay", heart, 1.5f, 0f, "100");
         Sr("HeartOutlineGraphic", heart);
 
         Transform stamina = Add<StaminaHudLogic>("StaminaHud", g, -16f, 9f, 10f).transform;

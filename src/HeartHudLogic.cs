@@ -37,8 +37,6 @@ public class HeartHudLogic : MonoBehaviour
 				{ _heart_outline_graphic_transform = child; _heart_outline_graphic = child.GetComponent<SpriteRenderer>(); }
 			else if (child.name == "HPDisplay")
 			{
-				 _heart_outline_graphic_transform = child;
-				 _heart_outline_graphic = child.GetComponent<SpriteRenderer>();
  				 hp_display = child.GetComponent<TextMeshPro>();
 			}
 		}
