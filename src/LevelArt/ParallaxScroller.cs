@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class ParallaxScroller : MonoBehaviour {
 
@@ -149,43 +150,43 @@ public class ParallaxScroller : MonoBehaviour {
 					break;
 				}
 				case "scroll_time": {
-					new_scroll_time = float.Parse( split_params[1] );
+					new_scroll_time = float.Parse( split_params[1], CultureInfo.InvariantCulture );
 					break;
 				}
 				case "start_add_x": {
-					_cutscene_start_add_x = float.Parse( split_params[1] );
+					_cutscene_start_add_x = float.Parse( split_params[1], CultureInfo.InvariantCulture );
 					break;
 				}
 				case "start_add_y": {
-					_cutscene_start_add_y = float.Parse( split_params[1] );
+					_cutscene_start_add_y = float.Parse( split_params[1], CultureInfo.InvariantCulture );
 					break;
 				}
 				case "end_add_x": {
-					_cutscene_end_add_x = float.Parse( split_params[1] );
+					_cutscene_end_add_x = float.Parse( split_params[1], CultureInfo.InvariantCulture );
 					break;
 				}
 				case "end_add_y": {
-					_cutscene_end_add_y = float.Parse( split_params[1] );
+					_cutscene_end_add_y = float.Parse( split_params[1], CultureInfo.InvariantCulture );
 					break;
 				}
 				case "auto_scroll_x": {
-					new_auto_scroll_x = float.Parse( split_params[1] );
+					new_auto_scroll_x = float.Parse( split_params[1], CultureInfo.InvariantCulture );
 					break;
 				}
 				case "auto_scroll_y": {
-					new_auto_scroll_y = float.Parse( split_params[1] );
+					new_auto_scroll_y = float.Parse( split_params[1], CultureInfo.InvariantCulture );
 					break;
 				}
 				case "zoom": {
-					new_zoom = float.Parse( split_params[1] );
+					new_zoom = float.Parse( split_params[1], CultureInfo.InvariantCulture );
 					break;
 				}
 				case "anim_frames": {
-					new_num_frames = float.Parse( split_params[1] );
+					new_num_frames = float.Parse( split_params[1], CultureInfo.InvariantCulture );
 					break;
 				}
 				case "anim_speed": {
-					new_art_speed = float.Parse( split_params[1] );
+					new_art_speed = float.Parse( split_params[1], CultureInfo.InvariantCulture );
 					break;
 				}
 				default: {
