@@ -375,7 +375,7 @@ public class P1CohortLogic : MonoBehaviour, IOwnHurtbox, IScriptActionMoveable, 
         if (Mathf.Abs(position - random_position) < 0.25f) random_position = UnityEngine.Random.value;
 
         float velocity_multiplier = -2f - (12f + 16f) * random_position;
-        PT2.GIS_ProcessInstructions("SPAWN_loot,45,loot_GIS_PACK$1,pos$name(baine),velocity$vec3(" + velocity_multiplier + "/12/0)", Vector3.zero);
+        PT2.GIS_ProcessInstructions("SPAWN_loot,45,loot_GIS_PACK$1,pos$name(baine),velocity$vec3(" + velocity_multiplier.ToString(System.Globalization.CultureInfo.InvariantCulture) + "/12/0)", Vector3.zero);
 
         _velocity.y = 5f;
         _threw_food_already = true;
