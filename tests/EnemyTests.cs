@@ -171,6 +171,7 @@ public class EnemyTests
         Assert.True(Hp < 30);
         Assert.True(slime.position.x < 31f);
         Assert.Equal(150, (int)typeof(SlimeBossLogic).GetField("hp", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(slime.GetComponent<SlimeBossLogic>())); // its own spikes spare it
+        Assert.Equal("Executed Gis Cmd successfully!", Play.Run("console gis SPAWN_enemy,SlimeBossLogic,name(gale)+vec3(6/0/0)"));
     }
 
     [Fact]

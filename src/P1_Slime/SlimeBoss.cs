@@ -108,7 +108,7 @@ public class SlimeBossLogic : MonoBehaviour, IOwnHurtbox, IOwnHitbox, IMessageIn
     //items summoned this way can not have an object_code or defeated_GIS statement!
     public void GIS_InitializeP1SlimeBoss(string[] args)
     {
-        InitializeP1SlimeBoss(string.Empty, null, "dropping", 0);
+        InitializeP1SlimeBoss(string.Empty, null, null, 0);
         _transform.position = PT2.GIS_ParseVec(args[2]);
     }
 
