@@ -883,7 +883,7 @@ public class DirectorLogic : MonoBehaviour
                         }
                         break;
                     case "spd":
-                        animation_speed_scalar = float.Parse(arg[1]);
+                        animation_speed_scalar = float.Parse(arg[1], System.Globalization.CultureInfo.InvariantCulture);
                         break;
                     default:
                         throw new Exception("Unrecognized attribute for 'ANIMATE' command! Culprit: " + arg[0]);
@@ -969,7 +969,7 @@ public class DirectorLogic : MonoBehaviour
         // animation information
         // if we can take a full shortcut, do it
         string animation_instructions;
-        if (command_args[2].Length <= 5) 
+        if (command_args[2].Length <= 5 && command_args.Length < 5) 
         {
             animation_instructions = command_args[2];
         }
@@ -1021,13 +1021,13 @@ public class DirectorLogic : MonoBehaviour
             switch (setting)
             {
                 case "x":
-                    end_x = float.Parse(arg[1]);
+                    end_x = float.Parse(arg[1], System.Globalization.CultureInfo.InvariantCulture);
                     break;
                 case "spd":
-                    speed = float.Parse(arg[1]);
+                    speed = float.Parse(arg[1], System.Globalization.CultureInfo.InvariantCulture);
                     break;
                 case "t":
-                    duration = float.Parse(arg[1]);
+                    duration = float.Parse(arg[1], System.Globalization.CultureInfo.InvariantCulture);
                     break;
                 case "no_sync":
                     sync = false;
@@ -1089,19 +1089,19 @@ public class DirectorLogic : MonoBehaviour
             switch (setting)
             {
                 case "x" :
-                    end_x = float.Parse(arg[1]);
+                    end_x = float.Parse(arg[1], System.Globalization.CultureInfo.InvariantCulture);
                     break;
                 case "y" :
-                    jump_elevation = float.Parse(arg[1]);
+                    jump_elevation = float.Parse(arg[1], System.Globalization.CultureInfo.InvariantCulture);
                     break;
                 case "rise":
-                    rise_speed = float.Parse(arg[1]);
+                    rise_speed = float.Parse(arg[1], System.Globalization.CultureInfo.InvariantCulture);
                     break;
                 case "t":
-                    duration = float.Parse(arg[1]);
+                    duration = float.Parse(arg[1], System.Globalization.CultureInfo.InvariantCulture);
                     break;
                 case "spd":
-                    jump_height = float.Parse(arg[1]);
+                    jump_height = float.Parse(arg[1], System.Globalization.CultureInfo.InvariantCulture);
                     break;
                 case "no_sync":
                     sync = false;
@@ -1137,10 +1137,10 @@ public class DirectorLogic : MonoBehaviour
             switch (setting)
             {
                 case "rise":
-                    jump_height = float.Parse(arg[1]);
+                    jump_height = float.Parse(arg[1], System.Globalization.CultureInfo.InvariantCulture);
                     break;
                 case "t":
-                    rise_speed = float.Parse(arg[1]);
+                    rise_speed = float.Parse(arg[1], System.Globalization.CultureInfo.InvariantCulture);
                     break;
                 case "times":
                     post_jump_cycle = int.Parse(arg[1]);
@@ -1175,10 +1175,10 @@ public class DirectorLogic : MonoBehaviour
             switch (setting)
             {
                 case "terminal_vy" :
-                    terminal_velocity_y = float.Parse(arg[1]);
+                    terminal_velocity_y = float.Parse(arg[1], System.Globalization.CultureInfo.InvariantCulture);
                     break;
                 case "gravity" :
-                    gravity = float.Parse(arg[1]);
+                    gravity = float.Parse(arg[1], System.Globalization.CultureInfo.InvariantCulture);
                     break;
                 default :
                     throw new Exception("Unrecognized arg for SA GROUND command! Culprit: " + arg[0]);
@@ -1207,16 +1207,16 @@ public class DirectorLogic : MonoBehaviour
             switch (setting)
             {
                 case "x":
-                    pos_x = float.Parse(arg[1]);
+                    pos_x = float.Parse(arg[1], System.Globalization.CultureInfo.InvariantCulture);
                     break;
                 case "y":
-                    pos_y = float.Parse(arg[1]);
+                    pos_y = float.Parse(arg[1], System.Globalization.CultureInfo.InvariantCulture);
                     break;
                 case "t":
-                    move_time = float.Parse(arg[1]);
+                    move_time = float.Parse(arg[1], System.Globalization.CultureInfo.InvariantCulture);
                     break;
                 case "tween":
-                    move_time = float.Parse(arg[1]);
+                    move_time = float.Parse(arg[1], System.Globalization.CultureInfo.InvariantCulture);
                     break;
                 case "name":
                 case "npc":
@@ -1237,7 +1237,7 @@ public class DirectorLogic : MonoBehaviour
             new_script_action.Initialize_MoveToPoint(pos_x, pos_y, move_time, ease_form, non_block);
         }
         else {
-            new_script_action.Initialize_FollowNpc(target_transform, false); 
+            new_script_action.Initialize_FollowNpc(target_transform, non_block);
         }
         this._AddScriptAction(new_script_action, non_block);
     }
