@@ -129,7 +129,7 @@ public class DialoguerLogic : MonoBehaviour {
 		_text_bubble_img.color = Color.clear;
 		_text_tail_img.fillAmount = 0f;
 
-		_dialoguer_index = int.Parse(gameObject.name.Substring(9));		// "Dialoguer_##" -> ##
+		_dialoguer_index = int.Parse(gameObject.name.Substring(9));		// "Dialoguer##" -> ##
 
 		_MakeVisible(false);
 	}
@@ -727,6 +727,7 @@ public class DialoguerLogic : MonoBehaviour {
 		if (_manual_txt_box_width != 0f) {
 			text_mesh_pro.alignment = TMPro.TextAlignmentOptions.Left;
 			text_transform.sizeDelta = new Vector2(_manual_txt_box_width, 800f);
+			_goal_width = _manual_txt_box_width + _text_box_marigin_x;
 		}
 		else if (text_mesh_pro.textInfo.lineCount == 1) {
 			text_mesh_pro.alignment = TMPro.TextAlignmentOptions.Center;
@@ -906,26 +907,26 @@ public class DialoguerLogic : MonoBehaviour {
 		string[] nums = command.Split('=');
 		switch (nums[1]) {
 		case "rate":
-			_char_reveal_interval = 1f / float.Parse(nums[2]);
+			_char_reveal_interval = 1f / float.Parse(nums[2], System.Globalization.CultureInfo.InvariantCulture);
 			_char_reveal_time = 0f;
 			break;
 
 		case "stop":
 		case "pause":
-			_char_reveal_time = -float.Parse(nums[2]);
+			_char_reveal_time = -float.Parse(nums[2], System.Globalization.CultureInfo.InvariantCulture);
 			break;
 
 		case "wobble":
 			string[] otherNums = nums[2].Split(',');
-			float amount = float.Parse(otherNums[0]);
-			float delay = otherNums.Length > 1 ? float.Parse(otherNums[1]) : 0.1f;
+			float amount = float.Parse(otherNums[0], System.Globalization.CultureInfo.InvariantCulture);
+			float delay = otherNums.Length > 1 ? float.Parse(otherNums[1], System.Globalization.CultureInfo.InvariantCulture) : 0.1f;
 			PT2.juicer.J_ScaleSineWobble(text_bubble.transform, amount, delay, 2, LeanTweenType.linear, null);
 			break;
 
 		case "shake":
 			otherNums = nums[2].Split(',');
-			amount = float.Parse(otherNums[0]);
-			_helper_float = otherNums.Length > 1 ? float.Parse(otherNums[1]) : 4f;
+			amount = float.Parse(otherNums[0], System.Globalization.CultureInfo.InvariantCulture);
+			_helper_float = otherNums.Length > 1 ? float.Parse(otherNums[1], System.Globalization.CultureInfo.InvariantCulture) : 4f;
 			LeanTween.value(gameObject, _FlowControlShakeTween, 0f, 1f, 0.5f);
 			break;
 
