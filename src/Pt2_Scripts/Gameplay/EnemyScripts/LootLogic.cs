@@ -6,6 +6,7 @@
  */
 using UnityEngine;
 using System;
+using System.Globalization;
 
 public class LootLogic : MonoBehaviour, IOwnHurtbox
 {
@@ -109,13 +110,13 @@ public class LootLogic : MonoBehaviour, IOwnHurtbox
 			string[] key_value = commands[i].Split('=');
 			switch (key_value[0])
 			{
-				case "SIZE": 		pickup_size = float.Parse(key_value[1]);
+				case "SIZE": 		pickup_size = float.Parse(key_value[1], CultureInfo.InvariantCulture);
 									break;
 
 				case "SHINY": 		_shiny = true;
 									break;
 
-				case "VY":			_rb.velocity = new Vector2(_rb.velocity.x, float.Parse(key_value[1]));
+				case "VY":			_rb.velocity = new Vector2(_rb.velocity.x, float.Parse(key_value[1], CultureInfo.InvariantCulture));
 									break;
 
 				case "HURTBOX":		_SetHurtboxProfile(key_value[1]);
@@ -229,8 +230,8 @@ public class LootLogic : MonoBehaviour, IOwnHurtbox
 		}
 
 		// Width & Height
-		if (sub_cmd_token.Length > 1)	hurtbox_width = float.Parse(sub_cmd_token[1]);
-		if (sub_cmd_token.Length > 2)	hurtbox_height = float.Parse(sub_cmd_token[2]);
+		if (sub_cmd_token.Length > 1)	hurtbox_width = float.Parse(sub_cmd_token[1], CultureInfo.InvariantCulture);
+		if (sub_cmd_token.Length > 2)	hurtbox_height = float.Parse(sub_cmd_token[2], CultureInfo.InvariantCulture);
 
 		// Update
 		_hurtbox.SetColliderSize(new Vector2(hurtbox_width, hurtbox_height), Vector2.zero);
