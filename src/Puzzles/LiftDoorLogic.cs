@@ -61,7 +61,7 @@ public class LiftDoorLogic : MonoBehaviour, IPuzzleElement
         _locations = new float[location_parse.Length];
         for (int i = 0; i < _locations.Length; i++)
         {
-            _locations[i] = float.Parse(location_parse[i]);
+            _locations[i] = float.Parse(location_parse[i], System.Globalization.CultureInfo.InvariantCulture);
         }
         if (PT2.save_file.QL_EvaluateExpression(ql_condition))
         {
