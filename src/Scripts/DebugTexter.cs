@@ -106,7 +106,7 @@ public class DebugTexter : MonoBehaviour {
         // IMPORTANT FOR ORDERING:
         // Don't jump the gun and enqueue the message now, first check & remove existing copies
         if (ignore_duplicates) {
-            _PruneOutAllCopies(msg);
+            _PruneOutAllCopies($"<color={hex_color}>{msg}</color>");
         }
 
         string useful_msg = $"<color={hex_color}>{msg}</color>";
