@@ -87,6 +87,8 @@ public class CombatTests
     public void TheFlashlightTogglesAMineBlowsUpTheStunPistolJoltsAToadAndTheGrapplePullsGale()
     {
         GameObject hero = Play.Boot(p1: false);
+        Vector3 start = hero.transform.position;    // the garden's bomb block comes back from the pool as the tutorial's floor
+        Play.Run("console load p2_garden 0", "frames 90", "console load tutorial 2", "frames 90", $"console gis put,gale,vec3({start.x}/{start.y}/0)");
         Play.Run("console item 31", "console item 30", "console item 33");
         Play.EquipTool(1);
         Assert.Equal(32, PT2.save_file.tool_hud_ID);
@@ -104,6 +106,8 @@ public class CombatTests
         Play.Run("hold G", "frames 2", "hold", "frames 90");
         Assert.False(mine.activeInHierarchy);
         Assert.Contains("ipeas: BOMB_BLAST vs ", Play.Printed());
+        Assert.DoesNotContain("Wrote OC: tutorial", Play.Printed());
+        Assert.True(hero.transform.position.y > 3f);
         Play.Run("console load p2_lab 0", "frames 90", "console gis put,gale,vec3(110/8.4/0)", "hold RightArrow", "frames 2", "hold", "frames 5");
         Play.EquipTool(3);
         Assert.Equal(30, PT2.save_file.tool_hud_ID);

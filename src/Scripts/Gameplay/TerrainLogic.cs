@@ -184,6 +184,11 @@ public class TerrainLogic : MonoBehaviour
 
 		// Default: nothing to erase
 		_layers_to_erase = "-1";
+		_vulnerable_to_bombs = false;
+		_vulnerable_to_bosses = false;
+		_shave_extra = 0;
+		_destroyed_GIS = null;
+		_destroyed_FX = DESTROYED_FX.COMMON_EXPLOSION;
 
 		// Not needed until awhile, but good to init values
 		_particle_color = "ffffff";
