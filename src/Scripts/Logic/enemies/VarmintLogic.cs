@@ -136,7 +136,7 @@ public class VarmintLogic : MonoBehaviour, IOwnHurtbox, IMessageInterface
 
         if (speed_string != null)
         {
-            _spd = float.Parse(speed_string);
+            _spd = float.Parse(speed_string, System.Globalization.CultureInfo.InvariantCulture);
         }
         else { _spd = 1f; }
         _FaceSlugDirection();
