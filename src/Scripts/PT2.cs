@@ -171,7 +171,7 @@ public static class PT2
         }
         else
         {
-            float alpha_percent = float.Parse(color_spec.Substring(dash_index + 1));
+            float alpha_percent = float.Parse(color_spec.Substring(dash_index + 1), System.Globalization.CultureInfo.InvariantCulture);
             a = (byte)(alpha_percent * 255f);
         }
 
@@ -277,7 +277,7 @@ public static class PT2
     {
         if (float_string[0] != 'f')
         {
-            return float.Parse(float_string);
+            return float.Parse(float_string, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         if (float_string.StartsWith("float_rand"))
@@ -286,14 +286,14 @@ public static class PT2
 
             string chosen_shadow = data[Random.Range(0, data.Length)];
 
-            return float.Parse(chosen_shadow);
+            return float.Parse(chosen_shadow, System.Globalization.CultureInfo.InvariantCulture);
         }
         else if (float_string.StartsWith("float_range("))
         {
             string[] data = float_string.Substring(12, float_string.Length - 13).Split('/');
 
-            float float_start = float.Parse(data[0]);
-            float float_end = float.Parse(data[1]);
+            float float_start = float.Parse(data[0], System.Globalization.CultureInfo.InvariantCulture);
+            float float_end = float.Parse(data[1], System.Globalization.CultureInfo.InvariantCulture);
 
             return (float_start + Random.value * (float_end - float_start));
         }
@@ -309,8 +309,8 @@ public static class PT2
         {
             string[] data = vec_string.Substring(4, vec_string.Length - 5).Split('/');
 
-            float tile_pos_x = float.Parse(data[0]) - 0.5f + 0.5f;
-            float tile_pos_y = float.Parse(data[1]);
+            float tile_pos_x = float.Parse(data[0], System.Globalization.CultureInfo.InvariantCulture) - 0.5f + 0.5f;
+            float tile_pos_y = float.Parse(data[1], System.Globalization.CultureInfo.InvariantCulture);
             tile_pos_y = 127.5f - tile_pos_y - 0.5f;
 
             return new Vector3(tile_pos_x, tile_pos_y, 0f);
@@ -324,9 +324,9 @@ public static class PT2
                 throw new System.Exception("GI_ParseVec expected 3 numbers to be specified for data of type 'vec3'");
             }
 
-            float x = float.Parse(data[0]);
-            float y = float.Parse(data[1]);
-            float z = float.Parse(data[2]);
+            float x = float.Parse(data[0], System.Globalization.CultureInfo.InvariantCulture);
+            float y = float.Parse(data[1], System.Globalization.CultureInfo.InvariantCulture);
+            float z = float.Parse(data[2], System.Globalization.CultureInfo.InvariantCulture);
 
             return new Vector3(x, y, z);
         }
@@ -588,9 +588,9 @@ public static class PT2
                 string[] key_value_pair = args[i].Split('$');
 
                 if (key_value_pair[0] == "ratio") {
-                    ratio = float.Parse(key_value_pair[1]);
+                    ratio = float.Parse(key_value_pair[1], System.Globalization.CultureInfo.InvariantCulture);
                 } else if (key_value_pair[0] == "time") {
-                    duration = float.Parse(key_value_pair[1]);
+                    duration = float.Parse(key_value_pair[1], System.Globalization.CultureInfo.InvariantCulture);
                 } else if (key_value_pair[0] == "lean") {
                     easeType = (LeanTweenType)System.Enum.Parse(typeof(LeanTweenType), key_value_pair[1]);
                 }
@@ -612,11 +612,11 @@ public static class PT2
 			if(argument[0] == "color") {
 			    color = argument[1];
 			} else if(argument[0] == "alpha") {
-			    alpha = float.Parse(argument[1]);
+			    alpha = float.Parse(argument[1], System.Globalization.CultureInfo.InvariantCulture);
 			} else if(argument[0] == "transition") {
-			    transition = float.Parse(argument[1]);
+			    transition = float.Parse(argument[1], System.Globalization.CultureInfo.InvariantCulture);
 			} else if(argument[0] == "hold_time") {
-			    hold = float.Parse(argument[1]);
+			    hold = float.Parse(argument[1], System.Globalization.CultureInfo.InvariantCulture);
 			} else {
 			    throw new System.Exception("GIS 'haze_screen' command was given invalid argument! Culprit: " + argument[0]);
 			}
@@ -697,10 +697,10 @@ public static class PT2
             string[] key_value_pair = args[i].Split('$');
 
             if (key_value_pair[0] == "vol"){
-                volume = float.Parse(key_value_pair[1]);
+                volume = float.Parse(key_value_pair[1], System.Globalization.CultureInfo.InvariantCulture);
             }
             else if (key_value_pair[0] == "rate"){
-                fade_rate = float.Parse(key_value_pair[1]);
+                fade_rate = float.Parse(key_value_pair[1], System.Globalization.CultureInfo.InvariantCulture);
             }
             else if (key_value_pair[0] == "restart")
             {
@@ -716,7 +716,7 @@ public static class PT2
     {
         string query = args[1];
 
-        float alpha  = float.Parse(args[2]);
+        float alpha  = float.Parse(args[2], System.Globalization.CultureInfo.InvariantCulture);
         float time_to_change_alpha = 0.5f;
 
         bool use_palette = false;
@@ -727,7 +727,7 @@ public static class PT2
 
             if (key_value_pair[0] == "time")
             {
-                time_to_change_alpha = float.Parse(key_value_pair[1]);
+                time_to_change_alpha = float.Parse(key_value_pair[1], System.Globalization.CultureInfo.InvariantCulture);
             }
             else if (key_value_pair[0] == "using_palette")
             {
@@ -934,7 +934,7 @@ public static class PT2
         if (object_key == "gale")
         {
             GALE_CMD gale_cmd = (GALE_CMD)System.Enum.Parse(typeof(GALE_CMD), args[2]);
-            float delay = args.Length > 3 ? float.Parse(args[3]) : 0f;
+            float delay = args.Length > 3 ? float.Parse(args[3], System.Globalization.CultureInfo.InvariantCulture) : 0f;
 
             gale_script.SendGaleCommand(gale_cmd, delay);
         }
@@ -1018,11 +1018,11 @@ public static class PT2
             switch (key_value_pair[0])
             {
                 case "intensity":
-                    light_intensity = float.Parse(key_value_pair[1]);
+                    light_intensity = float.Parse(key_value_pair[1], System.Globalization.CultureInfo.InvariantCulture);
                     break;
 
                 case "range":
-                    light_range = float.Parse(key_value_pair[1]);
+                    light_range = float.Parse(key_value_pair[1], System.Globalization.CultureInfo.InvariantCulture);
                     break;
 
                 case "color":
@@ -1157,7 +1157,7 @@ public static class PT2
             switch (key_value_pair[0])
             {
                 case "duration":
-                    duration = float.Parse(key_value_pair[1]);
+                    duration = float.Parse(key_value_pair[1], System.Globalization.CultureInfo.InvariantCulture);
                     break;
 
                 case "tween":
@@ -1191,11 +1191,11 @@ public static class PT2
             switch (key_value_pair[0])
             {
                 case "kb_force":
-                    attack_stat.knock_back_force = float.Parse(key_value_pair[1]);
+                    attack_stat.knock_back_force = float.Parse(key_value_pair[1], System.Globalization.CultureInfo.InvariantCulture);
                     break;
 
                 case "kb_angle":
-                    attack_stat.knock_back_angle = float.Parse(key_value_pair[1]);
+                    attack_stat.knock_back_angle = float.Parse(key_value_pair[1], System.Globalization.CultureInfo.InvariantCulture);
                     break;
 
                 case "size":
@@ -1203,7 +1203,7 @@ public static class PT2
                     break;
 
                 case "duration":
-                    duration = float.Parse(key_value_pair[1]);
+                    duration = float.Parse(key_value_pair[1], System.Globalization.CultureInfo.InvariantCulture);
                     break;
 
                 case "orientation":
@@ -1426,13 +1426,13 @@ public static class PT2
 
                 case "screen_fade_black":
                 {
-                    tv_hud.FadeToBlack(null, float.Parse(sub_args[1]));
+                    tv_hud.FadeToBlack(null, float.Parse(sub_args[1], System.Globalization.CultureInfo.InvariantCulture));
                     break;
                 }
 
                 case "screen_fade_clear":
                 {
-                    tv_hud.FadeToClear(float.Parse(sub_args[1]));
+                    tv_hud.FadeToClear(float.Parse(sub_args[1], System.Globalization.CultureInfo.InvariantCulture));
                     break;
                 }
                 
@@ -1719,7 +1719,7 @@ public static class PT2
                 }
                 case "GB_TIMER_SET":
                 {
-                    game_board.TimerSet(float.Parse(sub_args[1]));
+                    game_board.TimerSet(float.Parse(sub_args[1], System.Globalization.CultureInfo.InvariantCulture));
                     break;
                 }
                 case "GB_TIMER_START":
