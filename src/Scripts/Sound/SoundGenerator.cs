@@ -472,11 +472,11 @@ public class SoundGenerator : MonoBehaviour
                     string[] parameter_array = single_song_entries[j].Split('=');
                     if (parameter_array[0] == "vol")
                     {
-                        max_vol = float.Parse(parameter_array[1]);
+                        max_vol = float.Parse(parameter_array[1], System.Globalization.CultureInfo.InvariantCulture);
                     }
                     else if (parameter_array[0] == "rate")
                     {
-                        vol_change_rate = float.Parse(parameter_array[1]);
+                        vol_change_rate = float.Parse(parameter_array[1], System.Globalization.CultureInfo.InvariantCulture);
                     }
                     else if (parameter_array[0] == "initial_trans")
                     {
@@ -670,6 +670,7 @@ public class SoundGenerator : MonoBehaviour
         src.pitch = pitch_level;
         if( initial_delay == 0f )
         {
+            src.volume = 1f;
             src.PlayOneShot(_common_sfx[audio_clip_index], max_vol);
         }
         else
@@ -703,6 +704,7 @@ public class SoundGenerator : MonoBehaviour
         }
         if( initial_delay == 0f )    //No initial delay...
         {
+            src.volume = 1f;
             src.PlayOneShot(_uncommon_sfx_audioclip_map[sfx_name], max_vol);
         }
         else
