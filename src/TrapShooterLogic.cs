@@ -20,6 +20,7 @@ public class TrapShooterLogic : MonoBehaviour, IPuzzleElement, IOwnHurtbox
     private int hp;
     private int _shot_num;
     private float _last_time_fired;
+    private bool _laser_pending;
     private PUZZLE_MSG _prev_puzzle_msg;
     private DIRECTION _direction;
     private string _object_code;
@@ -93,10 +94,12 @@ public class TrapShooterLogic : MonoBehaviour, IPuzzleElement, IOwnHurtbox
 
     private void _Fire()
     {
+        if (_type == PROFILE.P1_PLATE_LASER && _laser_pending) { return; }
         if (Time.time - _last_time_fired < 1f)
         {
             if (_type == PROFILE.P1_PLATE_LASER)
             {
+                _laser_pending = true;
                 LeanTween.delayedCall(0.5f, _FirePlateLaser);
             }
             return;
@@ -129,8 +132,10 @@ public class TrapShooterLogic : MonoBehaviour, IPuzzleElement, IOwnHurtbox
 
     private void _FirePlateLaser()
     {
+        _laser_pending = false;
         if (_prev_puzzle_msg != PUZZLE_MSG.FLIP_ON && _prev_puzzle_msg != PUZZLE_MSG.ON) { return; }
 
+        _laser_pending = true;
         LeanTween.delayedCall(0.5f, _FirePlateLaser);
 
         _last_time_fired = Time.time;
