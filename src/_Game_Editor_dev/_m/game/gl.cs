@@ -758,7 +758,7 @@ public static class GL
 		for (int i = 0; i < vertex_info.Length; i++)
 		{
 			string[] vertex_point = vertex_info[i].Split(',');
-			points[i] = new Vector2(float.Parse(vertex_point[0]), float.Parse(vertex_point[1]));
+			points[i] = new Vector2(float.Parse(vertex_point[0], CultureInfo.InvariantCulture), float.Parse(vertex_point[1], CultureInfo.InvariantCulture));
 			points[i] /= division_base;
 		}
 		return points;
