@@ -162,7 +162,7 @@ public class SubCommandsLogic : MonoBehaviour {
                 } else {
                     string substr = command_in_question.Substring(0, comma_index);
                     if (_valid_subcommands.Contains(substr)) {
-                        _AddSubCommandEntryToList(substr, command_in_question);
+                        _AddSubCommandEntryToList(substr, substr);
                     }
                 }
             } else if (command.Equals("NO_DISCARD")) {
