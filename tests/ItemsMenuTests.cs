@@ -26,6 +26,8 @@ public class ItemsMenuTests
         Play.Run("hold F", "frames 90", "hold", "frames 30");
         Assert.Contains("Time spent eating", Play.Printed());
         Assert.Equal(2, ItemCount(0));
+        Play.Run("console gis ITEM_remove,46,1", "hold Return", "frames 1", "hold", "frames 30");
+        Assert.Contains("[text] CapacityText: Capacity: 2/24", Play.Printed());   // a whole stack taken frees its slot
     }
 
     [Fact]

@@ -406,6 +406,7 @@ public class SaveFile
                     quantity_to_remove -= count;
                     this._item_ID_count[i] = 0;
                     this._item_IDs[i] = 0;
+                    if (DB.ITEM_DEFS[item_id_to_remove].commands.IndexOf("FREE") == -1) { this.SLOTS_USED--; }
 
                     for (int q = 0; (q < 8); ++q)
                         if (this._wheel_DIs[q] == i)
