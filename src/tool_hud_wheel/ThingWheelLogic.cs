@@ -390,7 +390,7 @@ public class ThingWheelLogic : MonoBehaviour {
                     if (is_y_button) {
                         ACT = cmd[1];
                     }
-                    if (cmd.Length > 2) {
+                    if (is_y_button && cmd.Length > 2) {
                         RES = int.Parse(cmd[2]);
                     }
                     break;
@@ -398,12 +398,12 @@ public class ThingWheelLogic : MonoBehaviour {
                     if (!is_y_button) {
                         ACT = cmd[1];
                     }
-                    if (cmd.Length > 2) {
+                    if (!is_y_button && cmd.Length > 2) {
                         RES = int.Parse(cmd[2]);
                     }
                     break;
                 case "TIME":
-                    TIM = float.Parse(cmd[1]);
+                    TIM = float.Parse(cmd[1], System.Globalization.CultureInfo.InvariantCulture);
                     break;
                 case "PROPERTIES":
                     PRO = cmd[1];
@@ -414,11 +414,11 @@ public class ThingWheelLogic : MonoBehaviour {
                 case "TRANSFORMS":
                     for (int j = 1; j < cmd.Length; j+=2) {
                         if (cmd[j] == "angle") {
-                            tool_anim_angle = float.Parse(cmd[j+1]);
+                            tool_anim_angle = float.Parse(cmd[j+1], System.Globalization.CultureInfo.InvariantCulture);
                         } else if (cmd[j] == "offset_x") {
-                            tool_anim_offset_x = float.Parse(cmd[j+1]);
+                            tool_anim_offset_x = float.Parse(cmd[j+1], System.Globalization.CultureInfo.InvariantCulture);
                         } else if (cmd[j] == "offset_y") {
-                            tool_anim_offset_y = float.Parse(cmd[j+1]);
+                            tool_anim_offset_y = float.Parse(cmd[j+1], System.Globalization.CultureInfo.InvariantCulture);
                         }
                     }
                     break;
