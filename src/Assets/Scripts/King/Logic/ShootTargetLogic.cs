@@ -63,7 +63,7 @@ public class ShootTargetLogic : MonoBehaviour, IOwnHurtbox
             string[] val = args[i].Split('$');
 
             if (val[0] == "type") _target_type = (TARGET_TYPE)(System.Enum.Parse(typeof(TARGET_TYPE), val[1]));
-            else if (val[0] == "spd") _spd = float.Parse(val[1]);
+            else if (val[0] == "spd") _spd = float.Parse(val[1], System.Globalization.CultureInfo.InvariantCulture);
             else if (val[0] == "exit") _exit_direction = (DIRECTION)(System.Enum.Parse(typeof(DIRECTION), val[1]));
             else if (val[0] == "move") _move_instruction_string = val[1];
             else throw new System.Exception("GIS 'SPAWN_loot' command was given invalid input string : " + val[0]);
@@ -170,7 +170,7 @@ public class ShootTargetLogic : MonoBehaviour, IOwnHurtbox
         }
         else // Odd _move_index - Wait times
         {
-            _wait_time = -float.Parse(instructions[_move_index]);
+            _wait_time = -float.Parse(instructions[_move_index], System.Globalization.CultureInfo.InvariantCulture);
             _GoToState(TARGET_STATES.WAIT, _wait_time);
         }
     }
