@@ -272,7 +272,7 @@ public class BoxLogic : MonoBehaviour {
                 if (liftable_was_thrown) { return 1000; }
             } else {
                 Hitbox.ATK_EFFECT atk_eff = (Hitbox.ATK_EFFECT)System.Enum.Parse(typeof(Hitbox.ATK_EFFECT), i_and_m[0]);
-                float mult = float.Parse(i_and_m[1]);
+                float mult = float.Parse(i_and_m[1], System.Globalization.CultureInfo.InvariantCulture);
                 if (attack_stats.HasAttackEffect(atk_eff) && (mult > final_multiplier)) { final_multiplier = mult; }
             }
         }
