@@ -31,13 +31,13 @@ public static class DB
             stat.atk_effect2 = (Hitbox.ATK_EFFECT)Enum.Parse(typeof(Hitbox.ATK_EFFECT), row["atk_effect2"]);
             stat.damage_amount = int.Parse(row["damage_amount"]);
             stat.max_damage_limit = int.Parse(row["max_damage_limit"]);
-            stat.knock_back_force = float.Parse(row["knock_back_force"]);
-            stat.knock_back_angle = float.Parse(row["knock_back_angle"]);
-            stat.knock_back_angle_variance = float.Parse(row["knock_back_angle_variance"]);
+            stat.knock_back_force = float.Parse(row["knock_back_force"], System.Globalization.CultureInfo.InvariantCulture);
+            stat.knock_back_angle = float.Parse(row["knock_back_angle"], System.Globalization.CultureInfo.InvariantCulture);
+            stat.knock_back_angle_variance = float.Parse(row["knock_back_angle_variance"], System.Globalization.CultureInfo.InvariantCulture);
             stat.multi_directional_knock = bool.Parse(row["multi_directional_knock"]);
             stat.proj_rxn_to_ground = (Hitbox.PROJ_RXN_TO_GROUND)Enum.Parse(typeof(Hitbox.PROJ_RXN_TO_GROUND), row["proj_rxn_to_ground"]);
             stat.collide_calc_mode = (Hitbox.COLLIDE_PT_CALC_MODE)Enum.Parse(typeof(Hitbox.COLLIDE_PT_CALC_MODE), row["collide_calc_mode"]);
-            stat.extra_priority = float.Parse(row["extra_priority"]);
+            stat.extra_priority = float.Parse(row["extra_priority"], System.Globalization.CultureInfo.InvariantCulture);
             stat.reflectable = bool.Parse(row["reflectable"]);
             stat.absorbable = bool.Parse(row["absorbable"]);
             stat.atk_immune_tag = _NullIfEmpty(row["atk_immune_tag"]);
