@@ -528,7 +528,7 @@ public class GaleInteracter : MonoBehaviour
 
                 case "stamina":
                     i++;
-                    float arg_sta = float.Parse(pieces[i]);
+                    float arg_sta = float.Parse(pieces[i], System.Globalization.CultureInfo.InvariantCulture);
                     stats.stamina += arg_sta;
                     if (stats.stamina > stats.max_stamina)
                     {
@@ -538,7 +538,7 @@ public class GaleInteracter : MonoBehaviour
 
                 case "battery":
                     i++;
-                    float arg_bat = float.Parse(pieces[i]);
+                    float arg_bat = float.Parse(pieces[i], System.Globalization.CultureInfo.InvariantCulture);
                     stats.battery_supply += arg_bat;
                     if (stats.battery_supply > stats.max_battery_supply)
                     {
