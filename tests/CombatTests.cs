@@ -57,12 +57,17 @@ public class CombatTests
     public void ABanditStrikesGaleAndTheHeartsHudCountsDown()
     {
         GameObject hero = Play.Boot(p1: true);
-        BanditAhead(hero, 5f);
+        Transform bandit = BanditAhead(hero, 5f);
         Play.Printed(true);
         Play.Run("frames 150");
         int hp = PT2.gale_interacter.stats.hp;
         Assert.True(hp < 30, "hp " + hp);
         Assert.Contains("[text] HPDisplay: " + hp, Play.Printed());
+        // charging, it turns back when she gets behind it
+        FieldInfo state = typeof(P1WarriorLogic).GetField("StateFn", BindingFlags.NonPublic | BindingFlags.Instance);
+        for (int i = 0; i < 900 && (state.GetValue(bandit.GetComponent<P1WarriorLogic>()) as System.Action)?.Method.Name != "_STATE_BanditChargeAtk2"; i++) Play.Run("frames 1");
+        Play.Run($"console gis put,gale,vec3({bandit.position.x - 4f * Mathf.Sign(bandit.localScale.x)}/{bandit.position.y}/0)", "frames 30");
+        Assert.Equal(Mathf.Sign(hero.transform.position.x - bandit.position.x), Mathf.Sign(bandit.localScale.x));
     }
 
     [Fact]
@@ -82,6 +87,8 @@ public class CombatTests
     public void TheFlashlightTogglesAMineBlowsUpTheStunPistolJoltsAToadAndTheGrapplePullsGale()
     {
         GameObject hero = Play.Boot(p1: false);
+        Vector3 start = hero.transform.position;    // the garden's bomb block comes back from the pool as the tutorial's floor
+        Play.Run("console load p2_garden 0", "frames 90", "console load tutorial 2", "frames 90", $"console gis put,gale,vec3({start.x}/{start.y}/0)");
         Play.Run("console item 31", "console item 30", "console item 33");
         Play.EquipTool(1);
         Assert.Equal(32, PT2.save_file.tool_hud_ID);
@@ -99,6 +106,8 @@ public class CombatTests
         Play.Run("hold G", "frames 2", "hold", "frames 90");
         Assert.False(mine.activeInHierarchy);
         Assert.Contains("ipeas: BOMB_BLAST vs ", Play.Printed());
+        Assert.DoesNotContain("Wrote OC: tutorial", Play.Printed());
+        Assert.True(hero.transform.position.y > 3f);
         Play.Run("console load p2_lab 0", "frames 90", "console gis put,gale,vec3(110/8.4/0)", "hold RightArrow", "frames 2", "hold", "frames 5");
         Play.EquipTool(3);
         Assert.Equal(30, PT2.save_file.tool_hud_ID);
