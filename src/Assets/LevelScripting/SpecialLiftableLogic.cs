@@ -349,7 +349,7 @@ public class SpecialLiftableLogic : MonoBehaviour {
 	}
 
 	private void _SineMorph(float time_in_tween) {
-		float multiplier = 0.15f * Mathf.Sin(time_in_tween * 3.1415927f) * (4-time_in_tween) / 4f;
+		float multiplier = 0.15f * Mathf.Sin(time_in_tween * Mathf.PI) * (4-time_in_tween) / 4f;
 
 		_sprite_transform.localScale = new Vector3(1 + multiplier, 1 - multiplier, 1f);
 	}

@@ -401,10 +401,10 @@ public class GreenToadLogic : MonoBehaviour, IOwnHurtbox, IOwnHitbox, IGaleJumpa
 	{
 		DIRECTION dirFromIntToggle = (this._transform.localScale.x <= 0f) ? DIRECTION.LEFT : DIRECTION.RIGHT;
 		int layerMask = (!this._is_friendly) ? GL.mask_PLAYER : GL.mask_ENEMY;
-		Collider2D[] array = GL.E_SightBoxAll(this._transform.position, new Vector2(this._seeing_range, 2f), dirFromIntToggle, layerMask);
-		if (array.Length != 0)
+		Collider2D[] sighted = GL.E_SightBoxAll(this._transform.position, new Vector2(this._seeing_range, 2f), dirFromIntToggle, layerMask);
+		if (sighted.Length != 0)
 		{
-			foreach (Collider2D other in array)
+			foreach (Collider2D other in sighted)
 			{
 				if (other.transform == this._target)
 				{
@@ -419,10 +419,10 @@ public class GreenToadLogic : MonoBehaviour, IOwnHurtbox, IOwnHitbox, IGaleJumpa
 	{
 		DIRECTION dirFromIntToggle = (this._transform.localScale.x <= 0f) ? DIRECTION.LEFT : DIRECTION.RIGHT;
 		int layerMask = (!this._is_friendly) ? GL.mask_PLAYER : GL.mask_ENEMY;
-		Collider2D[] array = GL.E_SightBoxAll(this._transform.position, new Vector2(this._seeing_range, 2f), dirFromIntToggle, layerMask);
-		if (array.Length != 0)
+		Collider2D[] sighted = GL.E_SightBoxAll(this._transform.position, new Vector2(this._seeing_range, 2f), dirFromIntToggle, layerMask);
+		if (sighted.Length != 0)
 		{
-			foreach (Collider2D collider2D in array)
+			foreach (Collider2D collider2D in sighted)
 			{
 				if (!GL.E_ObstacleBlockingSight(this._transform.position, collider2D.transform.position, GL.mask_GROUND))
 				{
@@ -467,8 +467,8 @@ public class GreenToadLogic : MonoBehaviour, IOwnHurtbox, IOwnHitbox, IGaleJumpa
 			}
 		}
 		this._velocity.y *= 0.9f;
-		float num = this._percent_submersed_in_water - 0.5f;
-		this._velocity.y += num * 10f * Time.deltaTime;
+		float buoyancy = this._percent_submersed_in_water - 0.5f;
+		this._velocity.y += buoyancy * 10f * Time.deltaTime;
 		if (this._wait_time > 4f)
 		{
 			if (this._percent_submersed_in_water >= 0.9f)

@@ -72,43 +72,43 @@ public class AnimatedTileLogic : UnityEngine.MonoBehaviour
     public void ApplyAdditionalEffects(string new_effects)
     {
         base.enabled = true;
-        string[] array = new_effects.Split(new char[]
+        string[] effect_args = new_effects.Split(new char[]
         {
             ','
         });
-        if (array[0] == "alpha_sine")
+        if (effect_args[0] == "alpha_sine")
         {
             this._USE_COLOR_SINE_TWEEN = true;
-            this._color1 = new UnityEngine.Color(this.sprite.color.r, this.sprite.color.g, this.sprite.color.b, float.Parse(array[1], System.Globalization.CultureInfo.InvariantCulture));
-            this._color2 = new UnityEngine.Color(this.sprite.color.r, this.sprite.color.g, this.sprite.color.b, float.Parse(array[2], System.Globalization.CultureInfo.InvariantCulture));
-            float num = float.Parse(array[3], System.Globalization.CultureInfo.InvariantCulture);
-            this._time_scale = 2f / num;
-            if (array.Length > 4)
+            this._color1 = new UnityEngine.Color(this.sprite.color.r, this.sprite.color.g, this.sprite.color.b, float.Parse(effect_args[1], System.Globalization.CultureInfo.InvariantCulture));
+            this._color2 = new UnityEngine.Color(this.sprite.color.r, this.sprite.color.g, this.sprite.color.b, float.Parse(effect_args[2], System.Globalization.CultureInfo.InvariantCulture));
+            float period = float.Parse(effect_args[3], System.Globalization.CultureInfo.InvariantCulture);
+            this._time_scale = 2f / period;
+            if (effect_args.Length > 4)
             {
-                this._effect_timer = float.Parse(array[4], System.Globalization.CultureInfo.InvariantCulture);
+                this._effect_timer = float.Parse(effect_args[4], System.Globalization.CultureInfo.InvariantCulture);
             }
             else
             {
                 this._effect_timer = 0f;
             }
         }
-        else if (array[0] == "color_sine")
+        else if (effect_args[0] == "color_sine")
         {
             this._USE_COLOR_SINE_TWEEN = true;
             this._effect_timer = 0f;
-            this._color1 = PT2.GIS_ParseColor(array[1]);
-            this._color2 = PT2.GIS_ParseColor(array[2]);
-            float num2 = float.Parse(array[3], System.Globalization.CultureInfo.InvariantCulture);
-            this._time_scale = 2f / num2;
+            this._color1 = PT2.GIS_ParseColor(effect_args[1]);
+            this._color2 = PT2.GIS_ParseColor(effect_args[2]);
+            float period = float.Parse(effect_args[3], System.Globalization.CultureInfo.InvariantCulture);
+            this._time_scale = 2f / period;
         }
         else
         {
-            if (!(array[0] == "rotate"))
+            if (!(effect_args[0] == "rotate"))
             {
-                throw new Exception("Unrecognized 'effect' requested of AnimatedTileLogic! Culprit: " + array[0]);
+                throw new Exception("Unrecognized 'effect' requested of AnimatedTileLogic! Culprit: " + effect_args[0]);
             }
             this._USE_ROTATE_EFFECT = true;
-            this._effect_timer = float.Parse(array[1], System.Globalization.CultureInfo.InvariantCulture);
+            this._effect_timer = float.Parse(effect_args[1], System.Globalization.CultureInfo.InvariantCulture);
         }
     }
 
@@ -121,9 +121,9 @@ public class AnimatedTileLogic : UnityEngine.MonoBehaviour
             {
                 this._effect_timer -= 2f;
             }
-            float t = UnityEngine.Mathf.Sin(this._effect_timer * 3.1415927f);
-            float t2 = 0.5f * (t + 1f);
-            this.sprite.color = UnityEngine.Color.Lerp(this._color1, this._color2, t2);
+            float t = UnityEngine.Mathf.Sin(this._effect_timer * UnityEngine.Mathf.PI);
+            float blend = 0.5f * (t + 1f);
+            this.sprite.color = UnityEngine.Color.Lerp(this._color1, this._color2, blend);
         }
         if (this._USE_ROTATE_EFFECT)
         {

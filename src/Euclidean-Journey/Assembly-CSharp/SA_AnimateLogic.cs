@@ -136,11 +136,11 @@ public class SA_AnimateLogic : UnityEngine.MonoBehaviour, IScriptAction
 
     private void _ProcessNextFlipInstruction()
     {
-        string[] array = this._instruction.Split(new char[]
+        string[] flips = this._instruction.Split(new char[]
         {
             ','
         });
-        if (array[0] == string.Empty || array[0] == null)
+        if (flips[0] == string.Empty || flips[0] == null)
         {
             this._instruction = null;
             this._sa_status = ScriptActionStatus.FINISHED;
@@ -151,11 +151,11 @@ public class SA_AnimateLogic : UnityEngine.MonoBehaviour, IScriptAction
         }
         else
         {
-            string[] array2 = array[0].Split(new char[]
+            string[] facing_and_time = flips[0].Split(new char[]
             {
                 '='
             });
-            if (array2[0] == "left")
+            if (facing_and_time[0] == "left")
             {
                 this._sa_moveable.SA_SetFacing(FACING_BEHAVIOR.FACE_LEFT);
             }
@@ -163,8 +163,8 @@ public class SA_AnimateLogic : UnityEngine.MonoBehaviour, IScriptAction
             {
                 this._sa_moveable.SA_SetFacing(FACING_BEHAVIOR.FACE_RIGHT);
             }
-            this._wait_time = float.Parse(array2[1], System.Globalization.CultureInfo.InvariantCulture);
-            this._instruction = string.Join(",", array, 1, array.Length - 1);
+            this._wait_time = float.Parse(facing_and_time[1], System.Globalization.CultureInfo.InvariantCulture);
+            this._instruction = string.Join(",", flips, 1, flips.Length - 1);
         }
     }
 

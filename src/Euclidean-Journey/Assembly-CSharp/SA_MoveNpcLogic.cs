@@ -69,8 +69,8 @@ public class SA_MoveNpcLogic : UnityEngine.MonoBehaviour, IScriptAction
         }
         else
         {
-            float num = UnityEngine.Mathf.Abs(this._ending_position.x - this._starting_position.x);
-            this._time_to_take = num / move_x_speed;
+            float distance_x = UnityEngine.Mathf.Abs(this._ending_position.x - this._starting_position.x);
+            this._time_to_take = distance_x / move_x_speed;
         }
         this._velocity.y = -6f;
         this.StateFn = new System.Action(this._STATE_SimpleWalk);
@@ -101,8 +101,8 @@ public class SA_MoveNpcLogic : UnityEngine.MonoBehaviour, IScriptAction
         }
         else
         {
-            float num = UnityEngine.Mathf.Abs(this._ending_position.x - this._starting_position.x);
-            this._time_to_take = num / move_x_speed;
+            float distance_x = UnityEngine.Mathf.Abs(this._ending_position.x - this._starting_position.x);
+            this._time_to_take = distance_x / move_x_speed;
         }
         this._num_jumps = num_jumps;
         DebugTexter.Inform("JUMP NPC # jumps = " + num_jumps, "ffffff", false, false, -1f, 0);
@@ -151,22 +151,22 @@ public class SA_MoveNpcLogic : UnityEngine.MonoBehaviour, IScriptAction
     private void _STATE_JumpNpc()
     {
         float t = this._wait_time / this._time_to_take;
-        float num = UnityEngine.Mathf.Lerp(this._starting_position.x, this._ending_position.x, GL.EQ_EaseInOutQuad(t, 0f, 1f, 1f));
-        float num2 = num - this._sa_moveable_transform.position.x;
-        this._velocity.x = num2 / UnityEngine.Time.deltaTime;
-        float num3;
+        float goal_x = UnityEngine.Mathf.Lerp(this._starting_position.x, this._ending_position.x, GL.EQ_EaseInOutQuad(t, 0f, 1f, 1f));
+        float step_x = goal_x - this._sa_moveable_transform.position.x;
+        this._velocity.x = step_x / UnityEngine.Time.deltaTime;
+        float goal_y;
         if (t <= 0.5f)
         {
             t *= 2f;
-            num3 = UnityEngine.Mathf.Lerp(this._starting_position.y, this._ending_position.y, GL.EQ_EaseOutQuad(t, 0f, 1f, 1f));
+            goal_y = UnityEngine.Mathf.Lerp(this._starting_position.y, this._ending_position.y, GL.EQ_EaseOutQuad(t, 0f, 1f, 1f));
         }
         else
         {
             t = (t - 0.5f) * 2f;
-            num3 = UnityEngine.Mathf.Lerp(this._ending_position.y, this._starting_position.y, GL.EQ_EaseInQuad(t, 0f, 1f, 1f));
+            goal_y = UnityEngine.Mathf.Lerp(this._ending_position.y, this._starting_position.y, GL.EQ_EaseInQuad(t, 0f, 1f, 1f));
         }
-        float num4 = num3 - this._sa_moveable_transform.position.y;
-        this._velocity.y = num4 / UnityEngine.Time.deltaTime;
+        float step_y = goal_y - this._sa_moveable_transform.position.y;
+        this._velocity.y = step_y / UnityEngine.Time.deltaTime;
         this._sa_moveable.SA_Move(this._velocity * UnityEngine.Time.deltaTime);
         if (this._wait_time >= this._time_to_take)
         {
@@ -194,9 +194,9 @@ public class SA_MoveNpcLogic : UnityEngine.MonoBehaviour, IScriptAction
     private void _STATE_SimpleWalk()
     {
         float t = this._wait_time / this._time_to_take;
-        float num = UnityEngine.Mathf.Lerp(this._starting_position.x, this._ending_position.x, t);
-        float num2 = num - this._sa_moveable_transform.position.x;
-        this._velocity.x = num2 / UnityEngine.Time.deltaTime;
+        float goal_x = UnityEngine.Mathf.Lerp(this._starting_position.x, this._ending_position.x, t);
+        float step_x = goal_x - this._sa_moveable_transform.position.x;
+        this._velocity.x = step_x / UnityEngine.Time.deltaTime;
         this._sa_moveable.SA_Move(this._velocity * UnityEngine.Time.deltaTime);
         if (this._wait_time >= this._time_to_take)
         {

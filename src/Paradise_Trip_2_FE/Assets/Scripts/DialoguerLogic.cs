@@ -702,7 +702,7 @@ public class DialoguerLogic : MonoBehaviour {
 		Vector3 vec = speaker_screen_pos - text_bubble.position;
 		Vector2 normalized_vec = GL.M_Vector2MakeSum1(vec);
 		float atan_result = Mathf.Atan2(normalized_vec.y, normalized_vec.x);
-		float degrees = atan_result * 57.29578f;
+		float degrees = atan_result * Mathf.Rad2Deg;
 
 		text_tail.eulerAngles = new Vector3(0f, 0f, degrees + 180f);
 
