@@ -386,8 +386,8 @@ public class P1BossToadLogic : MonoBehaviour, IOwnHurtbox, IGaleJumpable, IMessa
                         slam0.knock_back_angle = 160f;
                     }
                     PT2.item_gen.BorrowHitbox(
-                       box_X: 0.1f,
-                       is_true: false,
+                       hitbox_duration: 0.1f,
+                       use_box_collider: false,
                        centroid: _transform.position + new Vector3(0, -2f * 1f, 0),
                        size: new Vector2(5.9f, 5.9f),
                        attack_stats: slam0,
@@ -825,8 +825,8 @@ public class P1BossToadLogic : MonoBehaviour, IOwnHurtbox, IGaleJumpable, IMessa
                 break;
             case 4: // Eating hitbox
                 PT2.item_gen.BorrowHitbox(
-                   box_X: 0.1f,
-                   is_true: true,
+                   hitbox_duration: 0.1f,
+                   use_box_collider: true,
                    centroid: PT2.gale_script.GetTransform().position,
                    size: Vector2.one,
                    attack_stats: DB.AT_map["p1_boss_toad_chew"],

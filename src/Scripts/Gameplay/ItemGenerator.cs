@@ -110,11 +110,11 @@ public class ItemGenerator : MonoBehaviour
 
     /* == Borrowed hitboxes == */
 
-    // box_X: how long the hitbox lasts; is_true: box collider of 'size' (else a circle of radius size.x)
-    public void BorrowHitbox(float box_X, bool is_true, Vector3 centroid, Vector2 size, Hitbox.AttackStat attack_stats, Transform owner = null, Hitbox.TEAM_ORIENTATION owner_team = Hitbox.TEAM_ORIENTATION.ENEMY, float angle = 0f)
+    // hitbox_duration: how long the hitbox lasts; use_box_collider: box collider of 'size' (else a circle of radius size.x)
+    public void BorrowHitbox(float hitbox_duration, bool use_box_collider, Vector3 centroid, Vector2 size, Hitbox.AttackStat attack_stats, Transform owner = null, Hitbox.TEAM_ORIENTATION owner_team = Hitbox.TEAM_ORIENTATION.ENEMY, float angle = 0f)
     {
         Hitbox hitbox = ObjectPoolExtensions.Spawn(hitbox_prefab, centroid);
-        hitbox.SetBorrowedHitboxProperties(box_X, is_true, size, attack_stats, owner, owner_team, angle);
+        hitbox.SetBorrowedHitboxProperties(hitbox_duration, use_box_collider, size, attack_stats, owner, owner_team, angle);
     }
 
     // a hitbox over the same area as an existing box collider
