@@ -219,7 +219,7 @@ public static class Prefabs
         Graphic(go, false, "Graphic", false);
         Finish<SpinScript>(go);
 
-        // the first commit's test props: a LeanTween box, a sliding animated sprite that vanishes when touched
+        // test props: a LeanTween box, a sliding animated sprite that vanishes when touched
         go = Root<LeanTestLogic>();
         go.AddComponent<SpriteRenderer>(); Box(go, 1f, 1f); Body(go, true, 0f);
         Finish<LeanTestLogic>(go);

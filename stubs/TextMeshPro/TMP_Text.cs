@@ -54,9 +54,9 @@ namespace TMPro
         public float outlineWidth { get; set; }
 
         public TMP_TextInfo textInfo { get { if (_info == null) ForceMeshUpdate(); return _info; } }
-        public float preferredWidth { get { TMP_TextInfo unused = textInfo; return _width; } }
-        public float preferredHeight { get { TMP_TextInfo unused = textInfo; return _height; } }
-        public Bounds bounds { get { TMP_TextInfo unused = textInfo; return new Bounds(Vector3.zero, new Vector3(_width, _height, 0f)); } }
+        public float preferredWidth { get { _ = textInfo; return _width; } }
+        public float preferredHeight { get { _ = textInfo; return _height; } }
+        public Bounds bounds { get { _ = textInfo; return new Bounds(Vector3.zero, new Vector3(_width, _height, 0f)); } }
 
         // Lays the text out: rich-text tags removed (a sprite counts as one character), lines wrapped at word
         // boundaries to the width of the RectTransform when it has one.
