@@ -103,13 +103,13 @@ public class DebugTexter : MonoBehaviour {
             return;
         }
 
+        string useful_msg = $"<color={hex_color}>{msg}</color>";
+
         // IMPORTANT FOR ORDERING:
         // Don't jump the gun and enqueue the message now, first check & remove existing copies
         if (ignore_duplicates) {
-            _PruneOutAllCopies($"<color={hex_color}>{msg}</color>");
+            _PruneOutAllCopies(useful_msg);
         }
-
-        string useful_msg = $"<color={hex_color}>{msg}</color>";
 
         bool use_default_msg_duration = (msg_duration == -1f);
         if (use_default_msg_duration) {
