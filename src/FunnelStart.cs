@@ -108,6 +108,7 @@ public class FunnelStart : MonoBehaviour, IMessageInterface
             break;
 
             case DOOR_PROFILE.NONE_BACK:
+            case DOOR_PROFILE.ORBITAL_CITY_BACK_DOOR:
 
                 _SetGraphicAndSfxAttributes(false, false, Vector3.zero, 0.0f, -1, -1, -1, 1.0f);
                 _SetBox(suggested_width, suggested_height);

@@ -74,6 +74,12 @@ public class WorldTests
         Play.Run("console gis put,gale,tmx(4/118.5)", "frames 10", "hold UpArrow", "frames 5", "hold", "frames 150");
         Assert.Equal("tutorial", LevelBuildLogic.level_name);
         Assert.Equal(32f, Play.Find("Gale").transform.position.x, 0.5f);
+
+        // set up as an orbital city back door, door 4 walks Gale in to its middle
+        Physics2D.OverlapPoint(new Vector2(32f, 7.5f), 1 << LayerMask.NameToLayer("Interactive")).GetComponent<FunnelStart>().InitializeFunnelStart(
+            FunnelStart.DOOR_PROFILE.ORBITAL_CITY_BACK_DOOR, 1f, 2f, "p2_lab", 0, null, null, null, 1f, Vector3.zero, false, 0f, null, null);
+        Play.Run("console gis put,gale,tmx(32.4/119.5)", "frames 10", "hold UpArrow", "frames 5", "hold", "frames 20");
+        Assert.Equal(32f, Play.Find("Gale").transform.position.x, 0.05f);
     }
 
     [Fact]
